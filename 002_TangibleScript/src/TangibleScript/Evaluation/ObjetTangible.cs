@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace TangibleScript.Evaluation{
+    public class ObjetTangible
+    {
+        public int numero;
+        /// <summary>
+        /// Degrees counterclockwise from the +x direction, set from the configured rotation and
+        /// changed by turns.
+        /// </summary>
+        public int angle;
+
+        public ObjetTangible(int num, int direction){
+            this.numero = num;
+            this.angle = direction;
+        }
+        
+    }
+}
