@@ -21,6 +21,7 @@ public class EventManagerScript : MonoBehaviour {
   public Dropdown InteractionTypeDropdown;
   public Dropdown NavigationTypeDropdown;
   public Dropdown AideVisuelleCodeTypeDropdown;
+  public Dropdown GameModeDropdown;
   bool multiTouches;
 
   void Update() {
@@ -45,10 +46,14 @@ public class EventManagerScript : MonoBehaviour {
                                                           .ConvertAll(input => new Dropdown.OptionData(input));
     AideVisuelleCodeTypeDropdown.value = GameModeManager.AideVisuelleCodeTypeNameDictionary.Keys.ToList()
                                                         .IndexOf(GameModeManager.CurrentAideVisuellesCodeTypeValue);
+    GameModeDropdown.options = GameModeManager.ModeNameDictionary.Keys.ToList()
+                                              .ConvertAll(input => new Dropdown.OptionData(input));
+    GameModeDropdown.value = GameModeManager.ModeNameDictionary.Keys.ToList()
+                                            .IndexOf(GameModeManager.CurrentGameModeValue);
   }
 
   void identifierSession(){
-     string sessionid = PlayerPrefs.GetString("sessionId");
+     string sessionid = sessionId.text;
      PlayerPrefs.SetString("sessionId", sessionid);
   }
 
@@ -79,6 +84,11 @@ public class EventManagerScript : MonoBehaviour {
   public void OnNavigationTypeDropDownValueChanged(){
     GameModeManager.CurrentNavigationTypeValue = NavigationTypeDropdown.options[NavigationTypeDropdown.value].text;
     print(GameModeManager.CurrentNavigationTypeValue);
+  }
+
+  public void OnGameModeDropDownValueChanged(){
+    GameModeManager.CurrentGameModeValue = GameModeDropdown.options[GameModeDropdown.value].text;
+    print(GameModeManager.CurrentGameModeValue);
   }
 
   public void OnAidevisuelleCodeTypeDropDownValueChanged(){

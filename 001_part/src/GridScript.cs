@@ -196,9 +196,8 @@ public class GridScript : MonoBehaviour
         int i = (int)vect.x;
         int j = (int)vect.y;
 
-        // Indices below 1 are rejected, so row 0 and column 0 are never returned here even though
-        // getPosition can report them.
-        if (vect.x < 1 || vect.y < 1)
+        // Indices below 0 are off the grid.
+        if (vect.x < 0 || vect.y < 0)
             return null;
 
 

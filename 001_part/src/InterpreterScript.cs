@@ -649,9 +649,9 @@ public class InterpreterScript : MonoBehaviour
         // tier of the total before and after this replay, and a lower tier reports an improvement.
         if (reussiteParNiveau.Sum() == NBNIVEAUX)
         {
-            // This starts out_old as 4, so no improvement is reported unless this replay had fewer
+            // This starts out_old as 0, so no improvement is reported unless this replay had fewer
             // errors than the level's stored count.
-            var out_old = 4;
+            var out_old = 0;
             var count_old = 0;
             var i = 0;
             

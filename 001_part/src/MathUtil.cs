@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public static class MathUtil
+public static partial class MathUtil
 {
     private const float Threshold = 0.00001f;
 

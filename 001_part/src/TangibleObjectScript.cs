@@ -92,10 +92,10 @@ public class TangibleObjectScript : MonoBehaviour
         {
             var color = Color.Lerp(OccupiedCellColor, _occupiedCellTransparentColor, Mathf.Clamp01(InteractionDelay - MaxInteractionDelay));
             occupiedCell.color = color;
+            return;
         }
 
-        // This resets the colour to opaque, so the faded colour written just above is replaced in
-        // the same frame.
+        // Within MaxInteractionDelay of the last move, the cell shows the opaque colour.
         if (occupiedCell.color == OccupiedCellColor) return;
         occupiedCell.color = OccupiedCellColor;
     }

@@ -39,7 +39,7 @@ public class Trace
             request = UnityWebRequest.Put(fileP, data2);
             request.SendWebRequest();
 
-            while (request.isDone) { }
+            while (!request.isDone) { }
         }
         else
         {

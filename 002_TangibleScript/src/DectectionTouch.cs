@@ -672,11 +672,10 @@ public class DectectionTouch : MonoBehaviour
 
         public void comparer(Touch t)
         {
-            // The smaller of the x and y drift is kept, so a foot moving along a single axis
-            // records no drift.
+            // The larger of the x and y drift is kept.
             float delX = Math.Abs(t.position.x - this.x);
             float delY = Math.Abs(t.position.y - this.y);
-            if (delY > delX) delY = delX;
+            if (delY < delX) delY = delX;
 
             if (delY > this.delta) this.delta = delY;
 
@@ -819,8 +818,8 @@ public class DectectionTouch : MonoBehaviour
     public void testLecture()
     {
         int num = 1;
-        // Reads from the root of StreamingAssets, not the forme subfolder used by ecrire.
-        var chemin = Path.Combine(Application.streamingAssetsPath, "forme_"+num+".json");
+        // Reads from the forme subfolder, where ecrire writes.
+        var chemin = Path.Combine(Application.streamingAssetsPath, "forme", "forme_"+num+".json");
         JSONObjectLibrary.JSONObject jsonObj;
         string jsonString = File.ReadAllText(chemin);
         jsonObj = new JSONObjectLibrary.JSONObject(jsonString, -2, false, false);

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class MathUtil
+public partial class MathUtil
 {
 	/// <summary>
 	/// For example, Math.PI radians gives 180 degrees.

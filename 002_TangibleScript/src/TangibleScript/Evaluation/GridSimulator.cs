@@ -3,24 +3,8 @@ using UnityEngine;
 using System;
 using DateTime = System.DateTime;
 
-using TangibleScript.DataProcessing;
-using TangibleScript.Events.Definitions;
-using TangibleScript.Programming;
 using TangibleScript.Movements;
 using TangibleScript.Instructions;
-using TangibleScript.Chronos;
-using TangibleScript.Patterns;
-using TangibleScript.Programming.Conditions.Evaluator;
-using TangibleScript.Statements;
-using TangibleScript.Programming.Epsilon;
-using TangibleScript.Programming.Definitions;
-using TangibleScript.RogueEpsilon.Mimicries;
-using TangibleScript.Recognition;
-using TangibleScript.Identification;
-using TangibleScript.Alterations;
-using TangibleScript.Programming.Alteration;
-using TangibleScript.Calibration;
-using TangibleScript.GridComponent;
 using TangibleScript.Configuration;
 
 namespace TangibleScript.Evaluation{
