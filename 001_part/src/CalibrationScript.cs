@@ -258,8 +258,8 @@ public class CalibrationScript : MonoBehaviour
 /// Builds every n-element combination of the list in index order; for 4 items and n = 2 that is 6
 /// pairs.
 /// </summary>
-public class Combinations {
-  public static List<T[]> Choose<T>(IList<T> array, int n) {
+public static class Combinations {
+  public static List<T[]> Choose<T>(this IList<T> array, int n) {
     List<T[]> allResults = new List<T[]>();
     _choose(array, n, 0, new T[n], allResults);
     return allResults;
