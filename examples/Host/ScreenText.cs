@@ -10,7 +10,7 @@
 //   dropdown NAME (X, Y) = I "OPTION" [options: "A" | "B"] [disabled]
 //   input NAME (X, Y) = "TEXT"
 //   image NAME: sprite S [fill F] [colour #RRGGBB]
-//   rawimage NAME: texture T (WxH)
+//   rawimage NAME: texture T (WxH) [painted N]     N: pixels drawn on a texture bigger than 1x1
 //   piece N cell (C, L) heading H pixel (X, Y)
 //   grid columns C lines L first-cell (X, Y) pitch (DX, DY) cell-size S
 //   calibration target (X0, Y0)-(X1, Y1) | calibration check centre (X, Y) | calibration fill F
@@ -202,9 +202,31 @@ namespace Host
                 if (raw != null && raw.texture != null)
                 {
                     sb.AppendLine("rawimage " + o.name + ": texture " + (string.IsNullOrEmpty(raw.texture.name) ? "(unnamed)" : raw.texture.name)
-                                  + " (" + raw.texture.width + "x" + raw.texture.height + ")");
+                                  + " (" + raw.texture.width + "x" + raw.texture.height + ")" + Painted(raw.texture));
                 }
             }
+        }
+
+        /// <summary>For a texture the code draws on: how many of its pixels are painted (not fully transparent).</summary>
+        static string Painted(Texture texture)
+        {
+            Texture2D t = texture as Texture2D;
+            if (t == null || t.width * t.height <= 1)
+            {
+                return "";
+            }
+            int painted = 0;
+            for (int y = 0; y < t.height; y++)
+            {
+                for (int x = 0; x < t.width; x++)
+                {
+                    if (t.GetPixel(x, y).a > 0f)
+                    {
+                        painted++;
+                    }
+                }
+            }
+            return " painted " + painted;
         }
 
         // ---- the game's board ----

@@ -260,6 +260,5 @@ VPD_EXPORT VBOOL VPatternDetectorGetPointTripletInfo(const VTouch *iTouches, flo
         oPosition->y = 0.0f;
     }
     /* The licence never passes, so no triplet is ever measured. */
-    (void)LicenseAccepted;
     return VFALSE;
 }
