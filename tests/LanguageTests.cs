@@ -7,6 +7,7 @@ using Antlr4.Runtime;
 using TangibleScript.Configuration;
 using TangibleScript.Evaluation;
 using TangibleScript.Instructions;
+using TangibleScript.Movements;
 using Xunit;
 
 namespace Tests
@@ -50,16 +51,19 @@ namespace Tests
             return new EvaluationVisitor(gridConfiguration).Evaluate(parser.fileInput());
         }
 
-        private static string Decrire(Instruction instruction)
+        // (line, kind, piece, movement, count); movements compare as values (TurnLeft is also named TurnCW).
+        private static (int, string, int, Movement?, int) Decrire(Instruction instruction)
         {
             switch (instruction)
             {
                 case TangibleInstruction t:
-                    return $"L{t.LineNumber} objet {t.ObjectNumber} {t.MovementGroup.Movement} x{t.MovementGroup.MovementCount}";
+                    return (t.LineNumber, "mouvement", t.ObjectNumber, t.MovementGroup.Movement, t.MovementGroup.MovementCount);
                 case DevantInstruction d:
-                    return $"L{d.LineNumber} devant {d.NumeroObjet}";
+                    return (d.LineNumber, "devant", d.NumeroObjet, null, 0);
+                case AssignInstruction a:
+                    return (a.LineNumber, "affectation", 0, null, 0);
                 default:
-                    return $"L{instruction.LineNumber} {instruction.GetType().Name}";
+                    throw new InvalidOperationException(instruction.GetType().Name);
             }
         }
 
@@ -85,24 +89,24 @@ namespace Tests
 
             var instructions = Evaluer(script);
 
-            Assert.Equal(new[]
+            Assert.Equal(new (int, string, int, Movement?, int)[]
             {
-                "L1 AssignInstruction",
-                "L2 objet 1 MoveForward x1",
+                (1, "affectation", 0, null, 0),
+                (2, "mouvement", 1, Movement.MoveForward, 1),
                 // Piece 1, now at (2,0), is what piece 2 faces: k is 1, so line 5 runs.
-                "L3 devant 2",
-                "L3 AssignInstruction",
-                "L5 objet 1 MoveBackward x2",
-                "L6 objet 1 TurnLeft x2",
-                "L9 objet 2 TurnRight x1",
-                "L11 objet 2 TurnLeft x2",
-                "L13 objet 2 MoveBackward x1",
+                (3, "devant", 2, null, 0),
+                (3, "affectation", 0, null, 0),
+                (5, "mouvement", 1, Movement.MoveBackward, 2),
+                (6, "mouvement", 1, Movement.TurnLeft, 2),
+                (9, "mouvement", 2, Movement.TurnRight, 1),
+                (11, "mouvement", 2, Movement.TurnLeft, 2),
+                (13, "mouvement", 2, Movement.MoveBackward, 1),
                 // Piece 1 at (0,0) faces +y: two empty cells, then the edge of the grid (-1).
-                "L14 devant 1",
-                "L15 objet 1 MoveForward x1",
-                "L14 devant 1",
-                "L15 objet 1 MoveForward x1",
-                "L14 devant 1",
+                (14, "devant", 1, null, 0),
+                (15, "mouvement", 1, Movement.MoveForward, 1),
+                (14, "devant", 1, null, 0),
+                (15, "mouvement", 1, Movement.MoveForward, 1),
+                (14, "devant", 1, null, 0),
             }, instructions.Select(Decrire));
         }
 
