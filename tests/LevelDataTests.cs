@@ -47,7 +47,7 @@ namespace Tests
             var nomScript = Path.Combine(dossier, niveau.ToString());
 
             var configuration = new GridConfiguration(nomScript);
-            var lexer = new TangibleScriptCSharpLexer(new AntlrInputStream(File.ReadAllText(nomScript + ".tsc", Encoding.UTF8)));
+            var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(nomScript + ".tsc", Encoding.UTF8));
             lexer.AddErrorListener(new DebugErrorListener<int>());
             var parser = new TangibleScriptCSharpParser(new CommonTokenStream(lexer));
             parser.AddErrorListener(new DebugErrorListener<IToken>());
