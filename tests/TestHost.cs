@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using EngineStandIn;
 using Host;
 
@@ -25,6 +26,12 @@ namespace Tests
             CopyFolder(Path.Combine(AppContext.BaseDirectory, "StreamingAssets"), StreamingAssets);
             Engine.StreamingAssetsPath = StreamingAssets;
             Engine.PersistentDataPath = PersistentData;
+            // A new process stores GameModeManager's default settings from its static constructor,
+            // once; these fresh PlayerPrefs get the same defaults.
+            GameModeManager.CurrentGameModeValue = GameModeManager.ModeNameDictionary.Keys.First();
+            GameModeManager.CurrentInteractionTypeValue = GameModeManager.InteractionTypeNameDictionary.Keys.First();
+            GameModeManager.CurrentNavigationTypeValue = GameModeManager.NavigationTypeNameDictionary.Keys.First();
+            GameModeManager.CurrentAideVisuellesCodeTypeValue = GameModeManager.AideVisuelleCodeTypeNameDictionary.Keys.Last();
             foreach (var (key, value) in playerPrefs)
                 UnityEngine.PlayerPrefs.SetString(key, value);
             Session = new Session(scene, Output);
