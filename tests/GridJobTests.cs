@@ -252,18 +252,16 @@ namespace Tests
         // ---- helpers ----
 
         /// <summary>
-        /// Starts at the menu and chooses there as a player does (each dropdown re-picked, so its
-        /// choice is stored whatever it showed), types the session id, then plays: the grid's level 1.
+        /// Starts at the menu and chooses there as a player does, types the session id, then plays:
+        /// the grid's level 1.
         /// </summary>
         private static TestHost Play(int interaction, int navigation = Progressif, int mode = ErreursPermises,
                                      string session = null, Action<TestHost> before = null, bool closeHelp = true)
         {
             var h = new TestHost("menu");
             h.Run("frames 2");
-            Pick(h, "InteractionTypeDropdown", interaction);
-            Pick(h, "NavigationTypeDropdown", navigation);
-            Pick(h, "AideVisuelleCodeTypeDropdown", 1);
-            Pick(h, "GameModeDropdown", mode);
+            h.Run("select InteractionTypeDropdown " + interaction, "select NavigationTypeDropdown " + navigation,
+                  "select GameModeDropdown " + mode);
             if (session != null)
                 h.Run("type SessionIdInputField " + session);
             before?.Invoke(h);
@@ -272,11 +270,6 @@ namespace Tests
             if (closeHelp && screen.Contains("window PopupInstructionWindow"))
                 h.Run("press Ready1", "press Ready2");
             return h;
-        }
-
-        private static void Pick(TestHost h, string dropdown, int index)
-        {
-            h.Run($"select {dropdown} {(index == 0 ? 1 : 0)}", $"select {dropdown} {index}");
         }
 
         /// <summary>A click on the piece (it is selected).</summary>
