@@ -165,6 +165,20 @@ namespace Tests
             Assert.Contains("piece 3 cell (4, 0) heading 90", screen);
         }
 
+        // 9. A help seen on a level done stays reachable by its help button after a restart.
+        [Fact]
+        public void HelpButtonOfADoneLevelStaysReachableAfterARestart()
+        {
+            var h = Play(ClavierSouris, before: _ =>
+            {
+                for (var i = 0; i <= 4; i++)
+                    UnityEngine.PlayerPrefs.SetInt("reussiteParNiveau" + i, 1);
+            });
+            var screen = h.Run("press HomeButton");
+            Assert.Contains("button Help2 ", screen);
+            Assert.DoesNotContain("button Help3 ", screen);
+        }
+
         // 10. Home and settings buttons.
         [Fact]
         public void HomeWindowOpensAndClosesAndSettingsEndsSessionAndGoesToMenu()

@@ -90,17 +90,20 @@ public class LevelSelectorScript : MonoBehaviour
                 if (interpreterScript.getReussiteParNiveau()[0] == 1)
                     btnsAide[0].SetActive(true);
 
-                if (interpreterScript.getReussiteParNiveau()[8] == 1)
+                if (interpreterScript.getReussiteParNiveau()[4] == 1)
                     btnsAide[1].SetActive(true);
 
-                if (interpreterScript.getReussiteParNiveau()[12] == 1)
+                if (interpreterScript.getReussiteParNiveau()[8] == 1)
                     btnsAide[2].SetActive(true);
 
-                if (interpreterScript.getReussiteParNiveau()[16] == 1)
+                if (interpreterScript.getReussiteParNiveau()[12] == 1)
                     btnsAide[3].SetActive(true);
 
-                if (interpreterScript.getReussiteParNiveau()[18] == 1)
+                if (interpreterScript.getReussiteParNiveau()[16] == 1)
                     btnsAide[4].SetActive(true);
+
+                if (interpreterScript.getReussiteParNiveau()[18] == 1)
+                    btnsAide[5].SetActive(true);
 
             }
             // The badge shows only for a positive count, but its text is always refreshed, so a

@@ -199,7 +199,8 @@ public class DectectionTouch : MonoBehaviour
     void initReleve()
     {
         // -1 means no spot has been sampled yet, so there is no measurement to judge.
-        if (this.numeroCapture != -1)
+        bool aucunReleve = this.numeroCapture == -1;
+        if (!aucunReleve)
         {
             this.precision = this.calculerPrecision();
             // Must run after calculerPrecision, because it reads the same ancien array, and before
@@ -224,7 +225,7 @@ public class DectectionTouch : MonoBehaviour
         this.nbReleve = 500;
 
         // si aucun numéro en cours
-        if (this.numeroCapture == -1) this.releveSuivant(true);
+        if (aucunReleve) this.releveSuivant(true);
     }
 
     /*

@@ -1,5 +1,5 @@
 // Part of the example host (it plays the engine's part): the scene "grid", built by code as the engine would load
-// it. It holds the main camera, the log viewer, the grid (GridScript, tagged GridOrigin), the code block
+// it. It holds the main camera (orthographic size 3.5), the log viewer, the grid (GridScript, tagged GridOrigin), the code block
 // (InterpreterScript, tagged Interpret), SquareDetector, PatternController (tagged PatternController), the level
 // selector (LevelSelectorScript with HomeButton on its object), SettingsButtonScript, their windows and the error
 // texts, with the inspector values the scripts read. UI objects are placed in screen pixels (origin bottom left).
@@ -21,7 +21,6 @@
 // (the level's errors, shown from its first error), Errors1..Errors20 with Errors1Text.. (each level's error badge),
 // PopupInstructionTitle, PopupInstructionText, VictoirePopupWindowText, MenuPopupText. Images: QuartImage (the
 // level's picture), PopupInstructionImage (raw image, the help picture).
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.SceneKit;
@@ -39,6 +38,9 @@ namespace Host
         /// <summary>The address the link controls open.</summary>
         public const string LinkUrl = "https://www.example.org/tangiblescript";
 
+        /// <summary>The main camera's orthographic size in this scene.</summary>
+        public const float CameraSize = 3.5f;
+
         const int Illustrations = 5;
         const int FramesPerIllustration = 150;   // GifAnimation reads gifs.Length / 5 frames from offset x * 150
 
@@ -51,7 +53,10 @@ namespace Host
 
         public static void Build()
         {
-            Camera();
+            // The camera sees 7 units high (3.5 each way): a cell is then about 1.6 units wide, the scale the touch
+            // play's distances are tuned to (SquareProcessor_tablette selects a piece within 0.9 and steps it by a
+            // tap within 1.7, i.e. on the next cell); at the default 5 the next cell would be out of reach.
+            Camera().GetComponent<UnityEngine.Camera>().orthographicSize = CameraSize;
             LogViewer();
             GameObject canvas = Canvas();
 

@@ -64,7 +64,7 @@ namespace Host
             arrow.transform.localPosition = new Vector3(0f, 0f, -0.1f);
             arrow.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
             arrow.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("Arrow");
-            return Finish(cell);
+            return cell;
         }
 
         /// <summary>
@@ -79,17 +79,20 @@ namespace Host
             piece.AddComponent<BoxCollider2D>().size = Vector2.one;   // forward
             piece.AddComponent<BoxCollider2D>().size = Vector2.one;   // body
             piece.AddComponent<BoxCollider2D>().size = Vector2.one;   // backward
-            return Finish(piece);
+            return piece;
         }
 
         /// <summary>A line of the code display: a TextMesh with its renderer (InterpreterScript tags it CODE).</summary>
         static GameObject CodeLine()
         {
             GameObject line = Prefab("CodeLine", null, null);
+            // InterpreterScript sets the character size to 1 and puts the lines 0.22 apart: the prefab's scale makes
+            // a line 0.2 high (and a character 0.1 wide), as the real prefab's small font does.
+            line.transform.localScale = new Vector3(0.2f, 0.2f, 1f);
             TextMesh text = AddTextMesh(line);
             text.characterSize = 1f;
             text.text = "";
-            return Finish(line);
+            return line;
         }
 
         /// <summary>A dot joining two segments of a piece's path: tag PathConnector, a sprite.</summary>
@@ -97,7 +100,7 @@ namespace Host
         {
             GameObject connector = Prefab("PathConnector", "PathConnector", null);
             connector.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite("PathConnector");
-            return Finish(connector);
+            return connector;
         }
 
         /// <summary>One segment of a piece's path: tag LineContainer, a two-point LineRenderer, LineContainerScript.</summary>
@@ -108,7 +111,7 @@ namespace Host
             line.positionCount = 2;
             line.material = new Material(Shader.Find("Sprites/Default"));
             container.AddComponent<LineContainerScript>();
-            return Finish(container);
+            return container;
         }
 
         // ---- helpers ----
@@ -124,7 +127,11 @@ namespace Host
             return text;
         }
 
-        /// <summary>A prefab's root, kept out of the scene: tagged and on its layer if given.</summary>
+        /// <summary>
+        /// A prefab's root, tagged and on its layer if given. It is built inactive, so that no Awake runs while it is
+        /// built; Engine.RegisterAsset then keeps it out of the scene (no Find, no messages) and makes its root active,
+        /// so that Instantiate gives active copies.
+        /// </summary>
         static GameObject Prefab(string name, string tag, string layer)
         {
             GameObject go = new GameObject(name);
@@ -138,11 +145,6 @@ namespace Host
                 go.layer = LayerMask.NameToLayer(layer);
             }
             return go;
-        }
-
-        static GameObject Finish(GameObject prefab)
-        {
-            return prefab;
         }
     }
 }

@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using EngineStandIn;
+using Host;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The jobs that run in a scene of their own (calibration, menu, log viewer, capture, tracking,
+    /// recognition test), driven through the example host's typed commands and checked on what `show`
+    /// prints or on the files the program writes.
+    /// </summary>
+    public class ToolJobTests
+    {
+        /// <summary>The menu's settings as GameModeManager first stores them (it does so once per process).</summary>
+        static readonly (string, string)[] Settings =
+        {
+            ("game_mode", "Erreurs permises"), ("interaction_type", "Tablette - objets tangibles"),
+            ("navigation_type", "Pas à pas"), ("aide_visuelle_code", "Normal")
+        };
+
+        static string N(double v) => v.ToString("0.##", CultureInfo.InvariantCulture);
+
+        /// <summary>Fingers 0.. put on the points, held still for the seconds given, then lifted.</summary>
+        static string[] Hold(double seconds, params (double x, double y)[] feet)
+        {
+            var commands = feet.Select((f, i) => $"touch {i} {N(f.x)} {N(f.y)}").ToList();
+            commands.Add("wait " + N(seconds));
+            commands.AddRange(feet.Select((f, i) => "release " + i));
+            commands.Add("frames 2");
+            return commands.ToArray();
+        }
+
+        static (double, double)[] SquareAround(double x, double y, double side) => new[]
+        {
+            (x - side / 2, y - side / 2), (x + side / 2, y - side / 2), (x + side / 2, y + side / 2), (x - side / 2, y + side / 2)
+        };
+
+        /// <summary>The player preferences the program saved, read from the persistent copy.</summary>
+        static Dictionary<string, string> Prefs(TestHost h)
+        {
+            string file = Path.Combine(h.PersistentData, "PlayerPrefs.txt");
+            return File.ReadAllLines(file).Select(l => l.Split('\t')).Where(p => p.Length == 3)
+                       .ToDictionary(p => Uri.UnescapeDataString(p[1]), p => Uri.UnescapeDataString(p[2]));
+        }
+
+        /// <summary>Collects what the code logs while the commands run (Unity's own log event).</summary>
+        static List<string> Logged(Action run)
+        {
+            var messages = new List<string>();
+            UnityEngine.Application.LogCallback listen = (message, stack, type) => messages.Add(message);
+            UnityEngine.Application.logMessageReceived += listen;
+            try { run(); }
+            finally { UnityEngine.Application.logMessageReceived -= listen; }
+            return messages;
+        }
+
+        // ---------------------------------------------------------------- 1 calibration then check
+
+        [Fact]
+        public void Calibration_FourCornersSaveTheSidesThenASquareAtTheCentreLeadsToTheMenu()
+        {
+            var h = new TestHost("calibration", Settings);
+            string screen = h.Run("frames 2");
+            double[] sides = { 100, 100, 100, 120 };
+            foreach (double side in sides)
+            {
+                Match box = Regex.Match(screen, @"calibration target \((\d+), (\d+)\)-\((\d+), (\d+)\)");
+                Assert.True(box.Success, screen);
+                double cx = (int.Parse(box.Groups[1].Value) + int.Parse(box.Groups[3].Value)) / 2.0;
+                double cy = (int.Parse(box.Groups[2].Value) + int.Parse(box.Groups[4].Value)) / 2.0;
+                screen = h.Run(Hold(3.2, SquareAround(cx, cy, side)));
+            }
+            using (var saved = JsonDocument.Parse(File.ReadAllText(Path.Combine(h.StreamingAssets, "calibration.json"))))
+            {
+                JsonElement entry = saved.RootElement.GetProperty("1920x1080");
+                Assert.Equal(100, entry.GetProperty("Minimum").GetDouble(), 3);
+                Assert.Equal(120, entry.GetProperty("Maximum").GetDouble(), 3);
+                Assert.Equal(20, entry.GetProperty("Precision").GetDouble(), 3);
+            }
+            Assert.Contains("calibration check centre (960, 540)", screen);
+            Assert.StartsWith("scene calibration", h.Run(Hold(1.5, SquareAround(960, 540, 110))));
+            Assert.StartsWith("scene menu", h.Run(Hold(3.2, SquareAround(960, 540, 110))));
+
+            // The program started again on the same files: already calibrated, straight to the check.
+            var again = new Session("calibration");
+            again.Execute("frames 2");
+            screen = again.Show();
+            Assert.Contains("calibration check centre", screen);
+            Assert.DoesNotContain("calibration target", screen);
+        }
+
+        // ---------------------------------------------------------------- 2 menu
+
+        [Fact]
+        public void Menu_SettingsWindowsClearScoresAndPlay()
+        {
+            var h = new TestHost("menu", Settings.Concat(new[] { ("niveauCourant", "3"), ("reussiteParNiveau0", "1") }).ToArray());
+            string screen = h.Run("frames 2", "select InteractionTypeDropdown 1", "select NavigationTypeDropdown 1",
+                                  "select AideVisuelleCodeTypeDropdown 0", "select GameModeDropdown 2", "type SessionIdInputField s42");
+            Assert.Contains("rawimage Image: texture clavier", screen);
+            Assert.Contains("rawimage Image: texture tactile", h.Run("select InteractionTypeDropdown 2"));
+            h.Run("select InteractionTypeDropdown 1");
+            var prefs = Prefs(h);
+            Assert.Equal("Ordinateur - clavier-souris", prefs["interaction_type"]);
+            Assert.Equal("Accès à tous les niveaux", prefs["navigation_type"]);
+            Assert.Equal("Facile", prefs["aide_visuelle_code"]);
+            Assert.Equal("Correction", prefs["game_mode"]);
+            Assert.Equal("s42", prefs["sessionId"]);
+
+            foreach (var (open, close, window) in new[]
+                     {
+                         ("AideButton", "FermerAideButton", "AidePopup"), ("AProposButton", "FermerAProposButton", "AProposPopup"),
+                         ("QuitterButton", "AnnulerQuitterButton", "QuitterAppPopup"),
+                         ("SupprScoresButton", "AnnulerSupprScoresButton", "SupprScoresPopup"),
+                         ("SupprScoresButton", "ConfirmerSupprScoresButton", "SupprScoresPopup")
+                     })
+            {
+                Assert.Contains("window " + window, h.Run("press " + open));
+                Assert.DoesNotContain("window " + window, h.Run("press " + close));
+            }
+            prefs = Prefs(h);
+            Assert.False(prefs.ContainsKey("niveauCourant"));
+            Assert.False(prefs.ContainsKey("reussiteParNiveau0"));
+            Assert.Equal("s42", prefs["sessionId"]);
+
+            Assert.StartsWith("scene grid", h.Run("press PlayButton", "frames 2"));
+        }
+
+        // ---------------------------------------------------------------- 12 log viewer
+
+        [Fact]
+        public void LogViewer_ShowsWhatTheCodeLogsInEachScene()
+        {
+            var h = new TestHost("menu", Settings);
+            int before = int.Parse(Regex.Match(h.Run("frames 2"), @"logviewer Reporter shown (\d+)").Groups[1].Value);
+            Assert.Contains($"logviewer Reporter shown {before + 1} last \"Accès à tous les niveaux\"",
+                            h.Run("select NavigationTypeDropdown 1"));
+
+            h = new TestHost("test");
+            Assert.Contains("logviewer Reporter shown 0", h.Run("frames 2"));
+            Assert.Matches("logviewer Reporter shown 2 last \"Nb de forme trouve = \\d+\"", h.Run("press LancerTest"));
+        }
+
+        // ---------------------------------------------------------------- 13 capture
+
+        /// <summary>The seven spots of the capture, in order, on a 1920x1080 screen.</summary>
+        static readonly (double x, double y)[] Spots = { (960, 540), (1440, 540), (1790, 130), (130, 130), (480, 540), (130, 950), (1790, 950) };
+
+        /// <summary>A three-foot piece (sides 80, 100, 60) whose feet's centre is at the spot.</summary>
+        static (double, double)[] Piece((double x, double y) at) => new[]
+        {
+            (at.x - 26.67, at.y - 20), (at.x + 53.33, at.y - 20), (at.x - 26.67, at.y + 40)
+        };
+
+        [Fact]
+        public void Capture_SevenStillSpotsGiveTheShapeSavedToItsFileWithADialog()
+        {
+            var h = new TestHost("capture");
+            string screen = h.Run("frames 2");
+            Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer disabled", screen);
+            foreach (var spot in Spots)
+            {
+                screen = h.Run(Hold(10.2, Piece(spot)));
+            }
+            Assert.Contains("text Informations (910, 440): \"forme :7 prec (4)\"", screen);
+            Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer\r?\n", screen);
+            Assert.Contains("\"Precision suffisante.\"", h.Run("press Ajuster"));
+
+            screen = h.Run("select ChoixObjet 3", "press Enregistrer");
+            string file = Path.Combine(h.StreamingAssets, "forme", "forme_4.json");
+            Assert.Contains("dialog \"Enregistrement terminé\": \"Le fichier \\n" + file, screen);
+            using (var saved = JsonDocument.Parse(File.ReadAllText(file)))
+            {
+                JsonElement root = saved.RootElement;
+                Assert.Equal("1920x1080", root.GetProperty("resolution").GetString());
+                Assert.Equal(4, root.GetProperty("numero").GetInt32());
+                Assert.Equal(3, root.GetProperty("pied").GetInt32());
+                var feet = root.GetProperty("sommets").EnumerateArray()
+                               .Select(s => (x: s.GetProperty("x").GetDouble(), y: s.GetProperty("y").GetDouble())).ToArray();
+                var expected = Piece((0, 0));
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal(expected[i].Item1, feet[i].x, 0);
+                    Assert.Equal(expected[i].Item2, feet[i].y, 0);
+                }
+            }
+        }
+
+        /// <summary>The piece at the spot, foot 0 sliding 60 px back and forth along x alone for 520 samples, then lifted.</summary>
+        static string[] SlidingFoot((double x, double y) spot)
+        {
+            var feet = Piece(spot);
+            var commands = feet.Select((f, i) => $"touch {i} {N(f.Item1)} {N(f.Item2)}").ToList();
+            for (int k = 0; k < 260; k++)
+            {
+                commands.Add($"touch 0 {N(feet[0].Item1 + 60)} {N(feet[0].Item2)}");
+                commands.Add("frames 2");
+                commands.Add($"touch 0 {N(feet[0].Item1)} {N(feet[0].Item2)}");
+                commands.Add("frames 2");
+            }
+            commands.AddRange(new[] { "release 0", "release 1", "release 2", "frames 2" });
+            return commands.ToArray();
+        }
+
+        /// <summary>Issue 9: a foot sliding along x alone is drift; the spot is taken again.</summary>
+        [Fact]
+        public void Capture_ASpotWhoseFootSlidesAlongOneAxisIsTakenAgain()
+        {
+            var h = new TestHost("capture");
+            h.Run("frames 2");
+            h.Run(Hold(10.2, Piece(Spots[0])));
+            string screen = h.Run(SlidingFoot(Spots[1]));
+            Assert.Contains("Dérive trop importante !!", screen);
+            Assert.Contains("text CentreDroit (1440, 540): \"ici\"", screen);
+            Assert.DoesNotContain("text BasDroit (1790, 130): \"ici\"", screen);
+        }
+
+        /// <summary>The first spot is judged too: when it drifts, it is taken again, not skipped.</summary>
+        [Fact]
+        public void Capture_TheFirstSpotWithDriftIsTakenAgain()
+        {
+            var h = new TestHost("capture");
+            h.Run("frames 2");
+            string screen = h.Run(SlidingFoot(Spots[0]));
+            Assert.Contains("Dérive trop importante !!", screen);
+            Assert.Contains("text Centre (960, 540): \"ici\"", screen);
+        }
+
+        /// <summary>Issue 9: the sample shape the TestJson button writes is read back by TestLecture.</summary>
+        [Fact]
+        public void Capture_TheShapeWrittenByTheTestButtonIsReadBack()
+        {
+            var h = new TestHost("capture");
+            h.Run("frames 2");
+            Assert.Contains("dialog \"Enregistrement terminé\"", h.Run("press TestJson"));
+            var logged = Logged(() => h.Run("press TestLecture"));
+            Assert.Equal(new[] { "precision 0.01, numero 1, resolution 1920x1080", "Nb sommet 3", "x0, y=0", "x6, y=0", "x0, y=8" }, logged);
+        }
+
+        // ---------------------------------------------------------------- 14 tracking
+
+        [Fact]
+        public void Tracking_LabelsAShippedShapeAndTheLoosePoints()
+        {
+            var h = new TestHost("tracking", Settings);
+            (double x, double y)[] model;
+            using (var file = JsonDocument.Parse(File.ReadAllText(Path.Combine(h.StreamingAssets, "forme", "forme_1.json"))))
+            {
+                model = file.RootElement.GetProperty("sommets").EnumerateArray()
+                            .Select(s => (s.GetProperty("x").GetDouble(), s.GetProperty("y").GetDouble())).ToArray();
+            }
+            var commands = model.Select((p, i) => $"touch {i} {N(p.x + 500)} {N(p.y + 500)}").ToList();
+            commands.AddRange(new[] { "touch 9 1500 900", "touch 8 1500 800", "frames 2" });
+            string screen = h.Run(commands.ToArray());
+            double cx = model.Average(p => p.x) + 500, cy = model.Average(p => p.y) + 500;
+            Assert.Contains(string.Format(CultureInfo.InvariantCulture, "text label1 ({0:0}, {1:0}): \"Obj 1 pt:{2} 0\"", cx, cy, model.Length), screen);
+            Assert.Contains("text label2 (1500, 850): \"inc 2pts\"", screen);
+
+            screen = h.Run("release 9", "release 8", "frames 2");
+            Assert.Contains("\"Obj 1 pt:3 0\"", screen);
+            Assert.DoesNotContain("inc ", screen);
+            Assert.StartsWith("scene menu", h.Run("press Quit", "frames 1"));
+        }
+
+        // ---------------------------------------------------------------- 15 recognition test
+
+        [Fact]
+        public void RecognitionTest_LogsTheShapesFoundAndTheTimeOfAThousandDetections()
+        {
+            var h = new TestHost("test");
+            h.Run("frames 2");
+            // The sample cloud holds three 6-8-10 triangles: (0,0)(6,0)(0,8), (0,0)(6,0)(6,-8) and (6,0)(12,0)(6,-8).
+            Assert.Equal(new[] { "Ok", "Nb de forme trouve = 3" }, Logged(() => h.Run("press LancerTest")));
+            var logged = Logged(() => h.Run("press TestRepetition"));
+            Assert.Equal(1001, logged.Count);
+            Assert.All(logged.Take(1000), m => Assert.Matches("^Nb de forme trouve = \\d+$", m));
+            Assert.StartsWith("temps execution = ", logged[1000]);
+            h.Session.Execute("press Quit");
+            Assert.True(h.Session.Stopped);
+        }
+    }
+}
