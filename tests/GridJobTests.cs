@@ -96,10 +96,7 @@ namespace Tests
             var h = Play(ClavierSouris, before: _ =>
                 CalibrationManager.SaveConfiguration(new CalibrationConfiguration(50f, 80f, 30f)));
             var screen = h.Run();
-            var (x, y) = PiecePixel(screen, 1);
-            var ahead = x + Pitch(screen);
-            screen = h.Run($"touch 0 {ahead - 30} {y - 30}", $"touch 1 {ahead + 30} {y - 30}",
-                           $"touch 2 {ahead + 30} {y + 30}", $"touch 3 {ahead - 30} {y + 30}", "frames 5", "show");
+            screen = h.Run(SquareAhead(screen).Append("frames 5").ToArray());
             Assert.Contains("piece 1 cell (1, 1) heading 0", screen);
             Assert.StartsWith("code 1 succeed", Line(screen, "code 1 "));
         }
@@ -111,10 +108,7 @@ namespace Tests
             var h = Play(Tangibles);
             var screen = h.Run();
             Assert.Contains("piece 1 cell (0, 1) heading 0", screen);
-            var (x, y) = PiecePixel(screen, 1);
-            var ahead = x + Pitch(screen);
-            screen = h.Run($"touch 0 {ahead - 30} {y - 30}", $"touch 1 {ahead + 30} {y - 30}",
-                           $"touch 2 {ahead + 30} {y + 30}", $"touch 3 {ahead - 30} {y + 30}", "frames 10", "show");
+            screen = h.Run(SquareAhead(screen).Append("frames 10").ToArray());
             Assert.Contains("piece 1 cell (0, 1) heading 0", screen);
             Assert.StartsWith("code 1 default", Line(screen, "code 1 "));
         }
@@ -284,6 +278,15 @@ namespace Tests
             if (closeHelp && screen.Contains("window PopupInstructionWindow"))
                 h.Run("press Ready1", "press Ready2");
             return h;
+        }
+
+        /// <summary>A four-foot square of 60 px held on the cell ahead of piece 1 (facing +x).</summary>
+        private static string[] SquareAhead(string screen)
+        {
+            var (x, y) = PiecePixel(screen, 1);
+            var ahead = x + Pitch(screen);
+            return new[] { $"touch 0 {ahead - 30} {y - 30}", $"touch 1 {ahead + 30} {y - 30}",
+                           $"touch 2 {ahead + 30} {y + 30}", $"touch 3 {ahead - 30} {y + 30}" };
         }
 
         /// <summary>A click on the piece (it is selected).</summary>
