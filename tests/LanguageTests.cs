@@ -43,7 +43,12 @@ namespace Tests
             File.WriteAllText(nomScript + ".config.json", configuration);
             File.WriteAllText(nomScript + ".tsc", script, new UTF8Encoding(false));
 
-            var gridConfiguration = new GridConfiguration(nomScript);
+            return EvaluerNiveau(nomScript, new GridConfiguration(nomScript));
+        }
+
+        /// <summary>Reads, parses and evaluates a level's script as InterpreterScript.chargerNiveau does.</summary>
+        internal static List<Instruction> EvaluerNiveau(string nomScript, GridConfiguration gridConfiguration)
+        {
             var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(nomScript + ".tsc", Encoding.UTF8));
             lexer.AddErrorListener(new DebugErrorListener<int>());
             var parser = new TangibleScriptCSharpParser(new CommonTokenStream(lexer));

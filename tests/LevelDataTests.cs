@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Text;
-using Antlr4.Runtime;
 using TangibleScript.Configuration;
 using TangibleScript.Evaluation;
 using Xunit;
@@ -24,20 +21,8 @@ namespace Tests
             return data;
         }
 
-        // The copy beside the built tests first, else the source folder above the test assembly.
-        private static string DossierDonnees()
-        {
-            var copie = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-            if (File.Exists(Path.Combine(copie, "1.tsc")))
-                return copie;
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                var source = Path.Combine(dir.FullName, "001_part", "StreamingAssets");
-                if (File.Exists(Path.Combine(source, "1.tsc")))
-                    return source;
-            }
-            throw new DirectoryNotFoundException("StreamingAssets with the levels not found");
-        }
+        /// <summary>The StreamingAssets folder the build copies beside the tests.</summary>
+        private static string DossierDonnees() => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         [Theory]
         [MemberData(nameof(Niveaux))]
@@ -47,11 +32,7 @@ namespace Tests
             var nomScript = Path.Combine(dossier, niveau.ToString());
 
             var configuration = new GridConfiguration(nomScript);
-            var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(nomScript + ".tsc", Encoding.UTF8));
-            lexer.AddErrorListener(new DebugErrorListener<int>());
-            var parser = new TangibleScriptCSharpParser(new CommonTokenStream(lexer));
-            parser.AddErrorListener(new DebugErrorListener<IToken>());
-            var instructions = new EvaluationVisitor(configuration).Evaluate(parser.fileInput());
+            var instructions = LanguageTests.EvaluerNiveau(nomScript, configuration);
 
             Assert.NotEmpty(instructions);
             Assert.NotEmpty(configuration.TangibleObjects);
