@@ -37,6 +37,20 @@ namespace Tests
             return commands.ToArray();
         }
 
+        /// <summary>Fingers 0.. put on the points for the seconds given, moved to the offset given for (step, finger) every 5 frames, then lifted.</summary>
+        static string[] Moving(double seconds, Func<int, int, (int dx, int dy)> offset, params (double x, double y)[] feet)
+        {
+            var commands = new List<string>();
+            for (int k = 0; k < seconds / 0.1; k++)
+            {
+                commands.AddRange(feet.Select((f, i) => $"touch {i} {N(f.x + offset(k, i).dx)} {N(f.y + offset(k, i).dy)}"));
+                commands.Add("frames 5");
+            }
+            commands.AddRange(feet.Select((f, i) => "release " + i));
+            commands.Add("frames 2");
+            return commands.ToArray();
+        }
+
         static (double, double)[] SquareAround(double x, double y, double side) => new[]
         {
             (x - side / 2, y - side / 2), (x + side / 2, y - side / 2), (x + side / 2, y + side / 2), (x - side / 2, y + side / 2)
@@ -153,44 +167,96 @@ namespace Tests
         /// <summary>The seven spots of the capture, in order, on a 1920x1080 screen.</summary>
         static readonly (double x, double y)[] Spots = { (960, 540), (1440, 540), (1790, 130), (130, 130), (480, 540), (130, 950), (1790, 950) };
 
-        /// <summary>A three-foot piece (sides 80, 100, 60) whose feet's centre is at the spot.</summary>
-        static (double, double)[] Piece((double x, double y) at) => new[]
+        /// <summary>A three-foot piece with a right angle (sides 80 and 60 by default) whose feet's centre is at the spot.</summary>
+        static (double, double)[] Piece((double x, double y) at, double width = 80, double height = 60) => new[]
         {
-            (at.x - 26.67, at.y - 20), (at.x + 53.33, at.y - 20), (at.x - 26.67, at.y + 40)
+            (at.x - width / 3, at.y - height / 3), (at.x + 2 * width / 3, at.y - height / 3), (at.x - width / 3, at.y + 2 * height / 3)
         };
 
-        [Fact]
-        public void Capture_SevenStillSpotsGiveTheShapeSavedToItsFileWithADialog()
+        /// <summary>The feet saved in a shape file, checked against the piece's feet around (0, 0) to within 1 px.</summary>
+        static void AssertSavedFeet(string file, (double, double)[] expected)
         {
-            var h = new TestHost("capture");
-            string screen = h.Run("frames 2");
-            Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer disabled", screen);
-            foreach (var spot in Spots)
-            {
-                screen = h.Run(Hold(10.2, Piece(spot)));
-            }
-            Assert.Contains("text Informations (910, 440): \"forme :7 prec (4)\"", screen);
-            Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer\r?\n", screen);
-            Assert.Contains("\"Precision suffisante.\"", h.Run("press Ajuster"));
-
-            screen = h.Run("select ChoixObjet 3", "press Enregistrer");
-            string file = Path.Combine(h.StreamingAssets, "forme", "forme_4.json");
-            Assert.Contains("dialog \"Enregistrement terminé\": \"Le fichier \\n" + file, screen);
             using (var saved = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 JsonElement root = saved.RootElement;
                 Assert.Equal("1920x1080", root.GetProperty("resolution").GetString());
-                Assert.Equal(4, root.GetProperty("numero").GetInt32());
-                Assert.Equal(3, root.GetProperty("pied").GetInt32());
+                Assert.Equal(expected.Length, root.GetProperty("pied").GetInt32());
                 var feet = root.GetProperty("sommets").EnumerateArray()
                                .Select(s => (x: s.GetProperty("x").GetDouble(), y: s.GetProperty("y").GetDouble())).ToArray();
-                var expected = Piece((0, 0));
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < expected.Length; i++)
                 {
-                    Assert.Equal(expected[i].Item1, feet[i].x, 0);
-                    Assert.Equal(expected[i].Item2, feet[i].y, 0);
+                    Assert.Equal(expected[i].Item1, feet[i].x, 1.0);
+                    Assert.Equal(expected[i].Item2, feet[i].y, 1.0);
                 }
             }
+        }
+
+        /// <summary>
+        /// Under the French locale the game is written for: a still piece, saved and read back by the
+        /// tracking screen; then after Recommencer a piece with one shaky foot is saved with its own
+        /// feet.
+        /// </summary>
+        [Fact]
+        public void Capture_SevenStillSpotsGiveTheShapeSavedToItsFileWithADialogThenRecommencerTakesAnotherPiece()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                var h = new TestHost("capture");
+                string screen = h.Run("frames 2");
+                Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer disabled", screen);
+                foreach (var spot in Spots)
+                {
+                    screen = h.Run(Hold(10.2, Piece(spot)));
+                }
+                Assert.Contains("text Informations (910, 440): \"forme :7 prec (4)\"", screen);
+                Assert.Matches(@"button Enregistrer \(.*\) sprite Enregistrer\r?\n", screen);
+                Assert.Matches(@"rawimage Capture: texture \(unnamed\) \(1920x1080\) painted [1-9]", screen);
+                Assert.Contains("\"Precision suffisante.\"", h.Run("press Ajuster"));
+
+                screen = h.Run("select ChoixObjet 3", "press Enregistrer");
+                string file = Path.Combine(h.StreamingAssets, "forme", "forme_4.json");
+                Assert.Contains("dialog \"Enregistrement terminé\": \"Le fichier \\n" + file, screen);
+                AssertSavedFeet(file, Piece((0, 0)));
+
+                // Recommencer, then a piece whose foot 0 jumps 12 px and back: less steady than the
+                // tolerance the first shape was given.
+                Assert.Contains("painted 0", h.Run("press HFTDialogOK", "press Recommencer"));
+                foreach (var spot in Spots)
+                {
+                    h.Run(Moving(13, (k, i) => (i == 0 ? 12 * (k % 2) : 0, 0), Piece(spot, 100, 70)));
+                }
+                h.Run("select ChoixObjet 4", "press Enregistrer");
+                AssertSavedFeet(Path.Combine(h.StreamingAssets, "forme", "forme_5.json"), Piece((0, 0), 100, 70));
+
+                var tracking = new Session("tracking");
+                foreach (var (foot, i) in Piece((800, 500)).Select((f, i) => (f, i)))
+                {
+                    tracking.Execute($"touch {i} {N(foot.Item1)} {N(foot.Item2)}");
+                }
+                tracking.Execute("frames 2");
+                Assert.Contains(": \"Obj 4 pt:3 ", tracking.Show());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>A piece trembling by 1 px at its model's own heading: its seven copies are all found.</summary>
+        [Fact]
+        public void Capture_APieceTremblingBy1PxIsFoundAtAllSevenSpots()
+        {
+            var h = new TestHost("capture");
+            h.Run("frames 2");
+            var tremor = new Random(1);
+            string screen = "";
+            foreach (var spot in Spots)
+            {
+                screen = h.Run(Moving(13, (k, i) => (tremor.Next(2), tremor.Next(2)), Piece(spot)));
+            }
+            Assert.Contains("text Informations (910, 440): \"forme :7 prec (", screen);
         }
 
         /// <summary>The piece at the spot, foot 0 sliding 60 px back and forth along x alone for 520 samples, then lifted.</summary>
@@ -246,6 +312,14 @@ namespace Tests
 
         // ---------------------------------------------------------------- 14 tracking
 
+        /// <summary>The rotation in shape 1's label, taken between -180 and 180 degrees.</summary>
+        static double Rotation(string screen)
+        {
+            double rotation = double.Parse(Regex.Match(screen, "\"Obj 1 pt:3 ([^\"]+)\"").Groups[1].Value, CultureInfo.InvariantCulture);
+            return (rotation + 540) % 360 - 180;
+        }
+
+        /// <summary>Shipped shape 1 at its model's heading with foot 1 a pixel off, then turned by 60 degrees.</summary>
         [Fact]
         public void Tracking_LabelsAShippedShapeAndTheLoosePoints()
         {
@@ -256,15 +330,21 @@ namespace Tests
                 model = file.RootElement.GetProperty("sommets").EnumerateArray()
                             .Select(s => (s.GetProperty("x").GetDouble(), s.GetProperty("y").GetDouble())).ToArray();
             }
+            model[1].y -= 1;
+            double cx = model.Average(p => p.x), cy = model.Average(p => p.y);
             var commands = model.Select((p, i) => $"touch {i} {N(p.x + 500)} {N(p.y + 500)}").ToList();
             commands.AddRange(new[] { "touch 9 1500 900", "touch 8 1500 800", "frames 2" });
             string screen = h.Run(commands.ToArray());
-            double cx = model.Average(p => p.x) + 500, cy = model.Average(p => p.y) + 500;
-            Assert.Contains(string.Format(CultureInfo.InvariantCulture, "text label1 ({0:0}, {1:0}): \"Obj 1 pt:{2} 0\"", cx, cy, model.Length), screen);
+            Assert.Contains(string.Format(CultureInfo.InvariantCulture, "text label1 ({0:0}, {1:0}): \"Obj 1 pt:{2} ", cx + 500, cy + 500, model.Length), screen);
+            Assert.InRange(Rotation(screen), -1, 1);
             Assert.Contains("text label2 (1500, 850): \"inc 2pts\"", screen);
 
-            screen = h.Run("release 9", "release 8", "frames 2");
-            Assert.Contains("\"Obj 1 pt:3 0\"", screen);
+            double angle = Math.PI / 3;
+            commands = model.Select((p, i) => $"touch {i} {N(500 + cx + (p.x - cx) * Math.Cos(angle) - (p.y - cy) * Math.Sin(angle))} "
+                                              + N(500 + cy + (p.x - cx) * Math.Sin(angle) + (p.y - cy) * Math.Cos(angle))).ToList();
+            commands.AddRange(new[] { "release 9", "release 8", "frames 2" });
+            screen = h.Run(commands.ToArray());
+            Assert.InRange(Rotation(screen), 59, 61);
             Assert.DoesNotContain("inc ", screen);
             Assert.StartsWith("scene menu", h.Run("press Quit", "frames 1"));
         }

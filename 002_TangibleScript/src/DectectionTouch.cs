@@ -101,6 +101,7 @@ public class DectectionTouch : MonoBehaviour
         this.traitementTermine = false;
         this.numeroCapture = -1;
         this.precision = 0.0f;
+        this.forme = null;
         this.nombrePied = 0;
         this.hauteur = Screen.height;
         this.largeur = Screen.width;
@@ -754,16 +755,15 @@ public class DectectionTouch : MonoBehaviour
             // current screen.
             modele += "  \"resolution\":\"" + Screen.width + "x" + Screen.height + "\",\r\n";
             modele += "  \"numero\":" + this.numeroObjet + ",\r\n";
-            // Numbers use the current culture, so a comma decimal separator would give invalid
-            // JSON.
-            modele += "  \"precision\":" + this.forme.precision + ",\r\n";
+            // Numbers use the invariant culture, so JSON gets a dot whatever the machine's language.
+            modele += "  \"precision\":" + this.forme.precision.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\r\n";
             modele += "  \"pied\":" + this.forme.lesSommets.Count + ",\r\n";
             modele += "  \"sommets\": [\r\n    {\r\n";
             for (int i = 0; i < this.forme.lesSommets.Count; i++)
             {
                 Sommet s = this.forme.lesSommets[i];
-                modele += "      \"x\" :" + s.x + ",\r\n";
-                modele += "      \"y\" :" + s.y + "\r\n    }";
+                modele += "      \"x\" :" + s.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\r\n";
+                modele += "      \"y\" :" + s.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "\r\n    }";
                 if (i + 1 < this.forme.lesSommets.Count)
                 {
                     modele += ",\r\n    {\r\n";

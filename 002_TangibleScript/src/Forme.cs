@@ -219,8 +219,8 @@ public class Forme : System.IComparable {
 
 
 	/// <summary>
-	/// True only when every side's rotation against the reference, taken in 0 to 360 degrees, is
-	/// within 45 degrees of side 0's rotation.
+	/// True only when every side's rotation against the reference is within 45 degrees of side 0's
+	/// rotation, measured the shorter way round the circle.
 	/// </summary>
 	private bool opRotation(Forme referentiel) {
 		//cacul de l'angle de difference pour le premier vecteur
@@ -237,7 +237,7 @@ public class Forme : System.IComparable {
 			double differenceAngle2 = Math.Atan2 (sMax2.getY (), sMax2.getX ()) - Math.Atan2 (sref2.getY (), sref2.getX ());
 			double angle2 = (MathUtil.RadianToDegree (differenceAngle2) + 360) % 360;
 
-			if (((Math.Abs (angle - angle2) + 360) % 360) > 45) {
+			if (Math.Abs ((angle - angle2 + 540) % 360 - 180) > 45) {
 				pasAssezRotationne = false;
 			}
 		}
@@ -248,7 +248,7 @@ public class Forme : System.IComparable {
 
 	/// <summary>
 	/// Side 0's rotation against the reference, in 0 to 360 degrees, is accepted unless it exceeds
-	/// a later side's rotation by more than 15 degrees. rotation is set only on success. A copy
+	/// a later side's rotation by more than 15 degrees across 0/360. rotation is set only on success. A copy
 	/// turned 90 degrees gives 90 on every side.
 	/// </summary>
 	public bool calculAngleRotation (Forme referentiel) {
@@ -267,7 +267,7 @@ public class Forme : System.IComparable {
 			double differenceAngle2 = Math.Atan2 (s1.getY (), s1.getX ()) - Math.Atan2 (s2.getY (), s2.getX ());
 			differenceAngle2 = (MathUtil.RadianToDegree (differenceAngle2) + 360) % 360;
 
-			if( (differenceAngle - differenceAngle2) > 15){
+			if( (differenceAngle - differenceAngle2 + 540) % 360 - 180 > 15){
 				correct = false;
 			}
 			i++;

@@ -207,7 +207,8 @@ namespace Host
             }
         }
 
-        /// <summary>For a texture the code draws on: how many of its pixels are painted (not fully transparent).</summary>
+        /// <summary>For a texture the code draws on: how many of its pixels are painted (not the blank
+        /// background, which the stand-in texture reads as white).</summary>
         static string Painted(Texture texture)
         {
             Texture2D t = texture as Texture2D;
@@ -220,7 +221,7 @@ namespace Host
             {
                 for (int x = 0; x < t.width; x++)
                 {
-                    if (t.GetPixel(x, y).a > 0f)
+                    if (t.GetPixel(x, y) != Color.white)
                     {
                         painted++;
                     }
