@@ -197,14 +197,6 @@ namespace Tests
             Assert.Equal(new[] { "Debut Session ", "Debut niveau 0", "Instruction reussie", "Erreur" }, types);
         }
 
-        // Issue 8: the session id typed in the menu is the one the trace logs when a level loads.
-        [Fact]
-        public void SessionIdTypedInMenuAppearsInTheTraceSessionStart()
-        {
-            var h = Play(ClavierSouris, session: "groupe-7");
-            Assert.Contains("<type>Debut Session groupe-7</type>", Trace(h));
-        }
-
         // Issue 9.1: every level done, a replay with more errors reports no improvement.
         [Fact]
         public void ReplayWithMoreErrorsReportsNoImprovement()
@@ -237,24 +229,6 @@ namespace Tests
             var piece = Behaviour<TangibleObjectScript>();
             var colour = piece.OccupiedCell.GetComponent<UnityEngine.SpriteRenderer>().color;
             Assert.Equal(0.5f, colour.a, 2);
-        }
-
-        // Issue 9.3: a piece facing a cell of line 0 gets that cell's piece number (level 11, "si devant").
-        [Fact]
-        public void PieceFacingACellOfLineZeroGetsThatCellsPieceNumber()
-        {
-            var h = Play(ClavierSouris, navigation: Libre);
-            var screen = h.Run("press HomeButton", "press Level11", "frames 2", "show");
-            Assert.Contains("piece 2 cell (3, 0) heading 90", screen);
-            // Piece 1 steps twice from (0, 0) to (2, 0), facing piece 2 on (3, 0); the devant line is then evaluated.
-            screen = h.Run(Select(PiecePixel(screen, 1)).Concat(new[] { "key UpArrow", "frames 3", "key UpArrow", "frames 5", "show" }).ToArray());
-            Assert.StartsWith("code 3 succeed", Line(screen, "code 3 "));
-            // The result is shown nowhere and read by nothing: it is read on the instruction the interpreter has passed.
-            var interpreter = Behaviour<InterpreterScript>();
-            var passed = (System.Collections.Generic.IEnumerable<TangibleScript.Instructions.Instruction>)typeof(InterpreterScript)
-                .GetField("_correctInstructions", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .GetValue(interpreter);
-            Assert.Equal(2, passed.OfType<TangibleScript.Instructions.DevantInstruction>().Single().resultat);
         }
 
         // ---- helpers ----

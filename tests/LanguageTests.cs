@@ -47,7 +47,7 @@ namespace Tests
         }
 
         /// <summary>Reads, parses and evaluates a level's script as InterpreterScript.chargerNiveau does.</summary>
-        internal static List<Instruction> EvaluerNiveau(string nomScript, GridConfiguration gridConfiguration)
+        private static List<Instruction> EvaluerNiveau(string nomScript, GridConfiguration gridConfiguration)
         {
             var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(nomScript + ".tsc", Encoding.UTF8));
             lexer.AddErrorListener(new DebugErrorListener<int>());

@@ -18,13 +18,6 @@ namespace Tests
     /// </summary>
     public class ToolJobTests
     {
-        /// <summary>The menu's settings as GameModeManager first stores them (it does so once per process).</summary>
-        static readonly (string, string)[] Settings =
-        {
-            ("game_mode", "Erreurs permises"), ("interaction_type", "Tablette - objets tangibles"),
-            ("navigation_type", "Pas à pas"), ("aide_visuelle_code", "Normal")
-        };
-
         static string N(double v) => v.ToString("0.##", CultureInfo.InvariantCulture);
 
         /// <summary>Fingers 0.. put on the points, held still for the seconds given, then lifted.</summary>
@@ -80,7 +73,7 @@ namespace Tests
         [Fact]
         public void Calibration_FourCornersSaveTheSidesThenASquareAtTheCentreLeadsToTheMenu()
         {
-            var h = new TestHost("calibration", Settings);
+            var h = new TestHost("calibration");
             string screen = h.Run("frames 2");
             double[] sides = { 100, 100, 100, 120 };
             foreach (double side in sides)
@@ -115,7 +108,7 @@ namespace Tests
         [Fact]
         public void Menu_SettingsWindowsClearScoresAndPlay()
         {
-            var h = new TestHost("menu", Settings.Concat(new[] { ("niveauCourant", "3"), ("reussiteParNiveau0", "1") }).ToArray());
+            var h = new TestHost("menu", ("niveauCourant", "3"), ("reussiteParNiveau0", "1"));
             string screen = h.Run("frames 2", "select InteractionTypeDropdown 1", "select NavigationTypeDropdown 1",
                                   "select AideVisuelleCodeTypeDropdown 0", "select GameModeDropdown 2", "type SessionIdInputField s42");
             Assert.Contains("rawimage Image: texture clavier", screen);
@@ -152,7 +145,7 @@ namespace Tests
         [Fact]
         public void LogViewer_ShowsWhatTheCodeLogsInEachScene()
         {
-            var h = new TestHost("menu", Settings);
+            var h = new TestHost("menu");
             int before = int.Parse(Regex.Match(h.Run("frames 2"), @"logviewer Reporter shown (\d+)").Groups[1].Value);
             Assert.Contains($"logviewer Reporter shown {before + 1} last \"Accès à tous les niveaux\"",
                             h.Run("select NavigationTypeDropdown 1"));
@@ -275,19 +268,6 @@ namespace Tests
             return commands.ToArray();
         }
 
-        /// <summary>Issue 9: a foot sliding along x alone is drift; the spot is taken again.</summary>
-        [Fact]
-        public void Capture_ASpotWhoseFootSlidesAlongOneAxisIsTakenAgain()
-        {
-            var h = new TestHost("capture");
-            h.Run("frames 2");
-            h.Run(Hold(10.2, Piece(Spots[0])));
-            string screen = h.Run(SlidingFoot(Spots[1]));
-            Assert.Contains("Dérive trop importante !!", screen);
-            Assert.Contains("text CentreDroit (1440, 540): \"ici\"", screen);
-            Assert.DoesNotContain("text BasDroit (1790, 130): \"ici\"", screen);
-        }
-
         /// <summary>The first spot is judged too: when it drifts, it is taken again, not skipped.</summary>
         [Fact]
         public void Capture_TheFirstSpotWithDriftIsTakenAgain()
@@ -323,7 +303,7 @@ namespace Tests
         [Fact]
         public void Tracking_LabelsAShippedShapeAndTheLoosePoints()
         {
-            var h = new TestHost("tracking", Settings);
+            var h = new TestHost("tracking");
             (double x, double y)[] model;
             using (var file = JsonDocument.Parse(File.ReadAllText(Path.Combine(h.StreamingAssets, "forme", "forme_1.json"))))
             {

@@ -15,7 +15,8 @@
  *   tant que devant objet numéro 1 == 0 :
  *   	déplacer objet numéro 1 vers l'avant
  *
- * Blocks are delimited by indentation, as in Python: the lexer members turn the indentation at
+ * Blocks are delimited by indentation, as in Python: the lexer's members (in
+ * TangibleScriptCSharpLexer.cs, which the rule actions call) turn the indentation at
  * the start of each line into INDENT and DEDENT tokens (44 and 45, the two token types right
  * after the lexer's own, which the parser rules below define implicitly).
  *
@@ -24,111 +25,6 @@
  * TangibleScriptCSharpLexer.cs.
  */
 grammar TangibleScriptCSharp;
-
-@lexer::members {
-	private const int INDENT = 44;
-	private const int DEDENT = 45;
-
-	private Queue<IToken> tokens = new Queue<IToken>();
-	private Stack<int> indents = new Stack<int>();
-	private int opened = 0;
-	private IToken lastToken = null;
-
-	/// <summary>
-	/// @override the default lexer Emit
-	/// get the token and put it into the Queue
-	/// </summary>
-	/// <param name="token"></param>
-	public override void Emit(IToken token)
-	{
-		base.Token = token;
-		tokens.Enqueue(token);
-	}
-
-	/// <summary>
-	/// NextToken
-	/// Handle all the INDENT/DEDENT things
-	/// </summary>
-	/// <returns>Returns the NEXT TOKEN IF EXIST</returns>
-	public override IToken NextToken()
-	{
-		if (InputStream.La(1) == TokenConstants.Eof && this.indents.Count != 0)
-		{
-			// remove any trailing EOF tokens from our buffer
-			for (int i = 0; i < tokens.Count; i++) {
-				IToken tmp = tokens.Dequeue ();
-				if (tmp.Type != TokenConstants.Eof) {
-					tokens.Enqueue (tmp);
-				}
-			}
-
-			// First emit an extra line break that serves as the end of the statement.
-			Emit(commonToken(TangibleScriptCSharpLexer.NEWLINE, "\n"));
-
-			// Now emit as much DEDENT tokens as needed.
-			while (indents.Count != 0) {
-				Emit(createDedent());
-				indents.Pop();
-			}
-
-			// Put the EOF back on the token stream.
-
-			Emit (commonToken(TokenConstants.Eof, "<EOF>"));
-		}
-
-		IToken next = base.NextToken();
-		if (next.Channel == TokenConstants.DefaultChannel) {
-			// Keep track of the last token on the default channel.
-			this.lastToken = next;
-		}
-
-		return tokens.Count == 0 ? next : tokens.Dequeue();
-	}
-
-	private IToken createDedent()
-	{
-		var dedent = commonToken(TangibleScriptCSharpLexer.DEDENT, "");
-		dedent.Line = this.lastToken.Line;
-		return dedent;
-	}
-
-	private CommonToken commonToken(int type, string text)
-	{
-		int stop = this.CharIndex - 1;
-		int start = text.Length == 0 ? stop : stop - text.Length + 1;
-		return new CommonToken(this._tokenFactorySourcePair, type, TokenConstants.DefaultChannel, start, stop);
-	}
-
-	// Calculates the indentation of the provided spaces, taking the
-	// following rules into account:
-	//
-	// "Tabs are replaced (from left to right) by one to eight spaces
-	//  such that the total number of characters up to and including
-	//  the replacement is a multiple of eight [...]"
-	//
-	//  -- https://docs.python.org/3.1/reference/lexical_analysis.html#indentation
-	static int getIndentationCount(string spaces) {
-
-		int count = 0;
-		foreach (char ch in spaces.ToCharArray()) {
-			switch (ch) {
-			case '\t':
-				count += 8 - (count % 8);
-				break;
-			default:
-				// A normal space char.
-				count++;
-				break;
-			}
-		}
-
-		return count;
-	}
-
-	bool atStartOfInput() {
-		return Column == 0 && Line == 1;
-	}
-}
 
 /*
  * parser rules
