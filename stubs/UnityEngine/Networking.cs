@@ -6,42 +6,26 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
-    {
-        internal bool _isDone;
-
-        public bool isDone { get { return _isDone; } }
-        public float progress { get { return _isDone ? 1f : 0f; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 }
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] _data = new byte[0];
 
-        public byte[] data { get { return _data; } }
         public string text { get { return Encoding.UTF8.GetString(_data); } }
-
-        public void Dispose() { }
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal byte[] _data;
-
-        public byte[] data { get { return _data; } }
-
-        public void Dispose() { }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPUT = "PUT";
@@ -59,10 +43,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public bool isDone { get { return _isDone; } }
-        public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isNetworkError { get { return error != null; } }
-        public bool isHttpError { get { return false; } }
 
         public static UnityWebRequest Get(string uri)
         {
@@ -83,35 +63,27 @@ namespace UnityEngine.Networking
             };
         }
 
-        /// <summary>GET reads the file, PUT writes the body to it; done before it returns. Other addresses fail (no network here).</summary>
+        /// <summary>GET reads the file, PUT writes the body to it; done before it returns. Other addresses do nothing (no network here).</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             try
             {
                 string path = LocalPath(url);
-                if (path == null)
-                    error = "Cannot connect to destination host";
-                else if (method == kHttpVerbPUT)
+                if (path != null && method == kHttpVerbPUT)
                 {
                     string folder = Path.GetDirectoryName(path);
                     if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
                     File.WriteAllBytes(path, uploadHandler != null && uploadHandler._data != null ? uploadHandler._data : new byte[0]);
-                    responseCode = 200;
                 }
-                else if (File.Exists(path))
-                {
-                    if (downloadHandler != null) downloadHandler._data = File.ReadAllBytes(path);
-                    responseCode = 200;
-                }
-                else
-                    error = "Cannot find file: " + path;
+                else if (path != null && File.Exists(path) && downloadHandler != null)
+                    downloadHandler._data = File.ReadAllBytes(path);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
+                // A failed read or write does nothing more.
             }
             _isDone = true;
-            return new UnityWebRequestAsyncOperation { _isDone = true, webRequest = this };
+            return new UnityWebRequestAsyncOperation();
         }
 
         /// <summary>A plain path, or a file:// address; null for any other address.</summary>
@@ -127,7 +99,5 @@ namespace UnityEngine.Networking
             if (address.Contains("://")) return null;
             return address;
         }
-
-        public void Dispose() { }
     }
 }
