@@ -12,7 +12,6 @@ namespace UnityEngine
         private bool _orthographic = true;
         private float _orthographicSize = 5f;
         private float _nearClipPlane = 0.3f;
-        private float _farClipPlane = 1000f;
 
         /// <summary>The first enabled camera on an active object tagged MainCamera.</summary>
         public static Camera main
@@ -31,8 +30,6 @@ namespace UnityEngine
 
         public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
-        public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -77,33 +74,21 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Shader _shader;
         private Color _color = Color.white;
-        private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
-        public Material(Shader shader) { _shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Shader shader) { name = shader != null ? shader.name : ""; }
 
         public Material(Material source)
         {
-            _shader = source._shader;
             _color = source._color;
-            _colors = new Dictionary<string, Color>(source._colors);
             name = source.name;
         }
 
-        public Shader shader { get { return _shader; } set { _shader = value; } }
-        public Color color { get { return _color; } set { _color = value; _colors["_Color"] = value; } }
+        public Color color { get { return _color; } set { _color = value; } }
 
         public void SetColor(string propertyName, Color value)
         {
-            _colors[propertyName] = value;
             if (propertyName == "_Color") _color = value;
-        }
-
-        public Color GetColor(string propertyName)
-        {
-            Color value;
-            return _colors.TryGetValue(propertyName, out value) ? value : Color.clear;
         }
     }
 
@@ -169,11 +154,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        private Texture2D _texture;
-        private Rect _rect;
-        private Vector2 _pivot;
-        private float _pixelsPerUnit = 100f;
-
         private Sprite() { }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
@@ -183,13 +163,8 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return new Sprite { _texture = texture, _rect = rect, _pivot = pivot, _pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            return new Sprite { name = texture != null ? texture.name : "" };
         }
-
-        public Texture2D texture { get { return _texture; } }
-        public Rect rect { get { return _rect; } }
-        public Vector2 pivot { get { return _pivot; } }
-        public float pixelsPerUnit { get { return _pixelsPerUnit; } }
     }
 
     /// <summary>Base of the renderers: enabled, material and the world box it covers.</summary>
@@ -212,8 +187,6 @@ namespace UnityEngine
             }
             set { _material = value; _ownsMaterial = false; }
         }
-
-        public Material sharedMaterial { get { return _material; } set { _material = value; _ownsMaterial = false; } }
 
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -306,16 +279,9 @@ namespace UnityEngine
     {
         private float _time = 5f;
         private float _startWidth = 1f;
-        private float _endWidth = 1f;
 
         public float time { get { return _time; } set { _time = value; } }
         public float startWidth { get { return _startWidth; } set { _startWidth = value; } }
-        public float endWidth { get { return _endWidth; } set { _endWidth = value; } }
-    }
-
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
     }
 
     /// <summary>3D text; adding it adds its MeshRenderer, whose bounds follow the text.</summary>
@@ -325,18 +291,14 @@ namespace UnityEngine
         private string _text = "";
         private Color _color = Color.white;
         private float _characterSize = 1f;
-        private int _fontSize;
-        private TextAnchor _anchor = TextAnchor.UpperLeft;
 
         public string text { get { return _text; } set { _text = value ?? ""; } }
         public Color color { get { return _color; } set { _color = value; } }
         public float characterSize { get { return _characterSize; } set { _characterSize = value; } }
-        public int fontSize { get { return _fontSize; } set { _fontSize = value; } }
-        public TextAnchor anchor { get { return _anchor; } set { _anchor = value; } }
 
         /// <summary>
         /// The text's box: its longest line's characters times half the character size wide, its lines times the
-        /// character size high, placed by the anchor, in world space.
+        /// character size high, its upper left corner at the transform, in world space.
         /// </summary>
         internal Bounds LocalBox(Renderer renderer)
         {
@@ -345,40 +307,23 @@ namespace UnityEngine
             foreach (string line in lines) longest = Math.Max(longest, line.TrimEnd('\r').Length);
             float width = longest * _characterSize * 0.5f;
             float height = lines.Length * _characterSize;
-            int column = (int)_anchor % 3, row = (int)_anchor / 3;
-            float xMin = column == 0 ? 0f : column == 1 ? -width / 2f : -width;
-            float yMax = row == 0 ? 0f : row == 1 ? height / 2f : height;
-            return renderer.WorldBox(xMin, yMax - height, xMin + width, yMax);
+            return renderer.WorldBox(0f, -height, width, 0f);
         }
     }
 
     public enum ForceMode2D { Force = 0, Impulse = 1 }
 
-    /// <summary>The body's state only: forces change its velocities; nothing moves it.</summary>
+    /// <summary>The body's settings only: nothing is simulated, forces are taken and ignored.</summary>
     public class Rigidbody2D : Component
     {
         private float _gravityScale = 1f;
         private bool _useAutoMass;
-        private float _mass = 1f;
-        private Vector2 _velocity;
-        private float _angularVelocity;
 
         public float gravityScale { get { return _gravityScale; } set { _gravityScale = value; } }
         public bool useAutoMass { get { return _useAutoMass; } set { _useAutoMass = value; } }
-        public float mass { get { return _mass; } set { _mass = value; } }
-        public Vector2 velocity { get { return _velocity; } set { _velocity = value; } }
-        public float angularVelocity { get { return _angularVelocity; } set { _angularVelocity = value; } }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-        {
-            float step = mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
-            _velocity += force * (step / _mass);
-        }
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
 
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
-        {
-            float step = mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
-            _angularVelocity += torque * step / _mass * Mathf.Rad2Deg;
-        }
+        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
     }
 }

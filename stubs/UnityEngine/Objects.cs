@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public virtual string name { get { return _name; } set { _name = value; } }
 
-        public int GetInstanceID() { return _id; }
-
         /// <summary>A copy of a plain asset (not a GameObject or component) with its own identity.</summary>
         internal Object CopyAsset()
         {
@@ -39,8 +37,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-
-        public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public override bool Equals(object other)
         {
@@ -70,11 +66,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
 
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent); }
-
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
 
         /// <summary>The components of that type on active objects, in creation order.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -106,12 +98,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, new Transform()) { }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-                AddComponent(type);
-        }
-
         internal GameObject(string name, Transform transform)
         {
             this.name = name;
@@ -126,9 +112,6 @@ namespace UnityEngine
 
         public string tag { get { return _tag; } set { _tag = value ?? "Untagged"; } }
         public int layer { get { return _layer; } set { _layer = value; } }
-        public bool CompareTag(string tag) { return _tag == tag; }
-
-        public bool activeSelf { get { return _activeSelf; } }
 
         public bool activeInHierarchy
         {
@@ -153,11 +136,8 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType))
                 return _transform.BecomeRect(componentType);
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    if (required != null && GetComponent(required) == null)
-                        AddComponent(required);
-            }
+                if (require.m_Type0 != null && GetComponent(require.m_Type0) == null)
+                    AddComponent(require.m_Type0);
             if (SingleInstance(componentType))
             {
                 Component existing = GetComponent(componentType);
@@ -255,8 +235,6 @@ namespace UnityEngine
 
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
         /// <summary>The active objects with that tag, in creation order.</summary>
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
@@ -274,15 +252,10 @@ namespace UnityEngine
 
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-        public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -290,7 +263,6 @@ namespace UnityEngine
         private bool _enabled = true;
 
         public bool enabled { get { return _enabled; } set { _enabled = value; } }
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 
     /// <summary>
@@ -318,7 +290,7 @@ namespace UnityEngine
     }
 
     /// <summary>Position, rotation and scale, local to the parent; the world values follow the parents'.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 _localPosition = Vector3.zero;
         internal Quaternion _localRotation = Quaternion.identity;
@@ -331,7 +303,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
         public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -353,8 +324,6 @@ namespace UnityEngine
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point)
@@ -374,8 +343,6 @@ namespace UnityEngine
 
         /// <summary>Assigning keeps the world position, rotation and scale, as the engine does.</summary>
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
@@ -419,8 +386,6 @@ namespace UnityEngine
             return current;
         }
 
-        public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
-
         /// <summary>AddComponent&lt;RectTransform&gt; turns the object's Transform into a RectTransform, as the engine does.</summary>
         internal Transform BecomeRect(Type type)
         {
@@ -452,8 +417,6 @@ namespace UnityEngine
         private Vector2 _pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
-        public Vector2 pivot { get { return _pivot; } set { _pivot = value; } }
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 
         /// <summary>The local rectangle around the pivot.</summary>
         public Rect rect { get { return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y); } }
@@ -486,12 +449,8 @@ namespace UnityEngine
     public sealed class RequireComponent : Attribute
     {
         public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
 
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
@@ -512,7 +471,6 @@ namespace UnityEngine
     public sealed class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
-        public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
 

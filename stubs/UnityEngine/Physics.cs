@@ -104,8 +104,6 @@ namespace UnityEngine
         public Transform transform { get { return _collider != null ? _collider.transform : null; } }
         public Vector2 point { get { return _point; } }
         public float distance { get { return _distance; } }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit._collider != null; }
     }
 
     public static class Physics2D
@@ -113,26 +111,11 @@ namespace UnityEngine
         /// <summary>Every layer but Ignore Raycast.</summary>
         public const int DefaultRaycastLayers = ~(1 << 2);
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return Raycast(origin, direction, distance, DefaultRaycastLayers);
-        }
-
         /// <summary>The nearest hit, or an empty hit (collider and transform null).</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             RaycastHit2D[] hits = RaycastAll(origin, direction, distance, layerMask);
             return hits.Length > 0 ? hits[0] : new RaycastHit2D();
-        }
-
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction)
-        {
-            return RaycastAll(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
