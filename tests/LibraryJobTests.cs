@@ -381,7 +381,7 @@ namespace Tests
             Engine.RunFrames(2);
             Assert.DoesNotContain(Engine.AllObjects, o => o.GetComponent<LineRenderer>() != null);
 
-            VisualDebug.DrawCross(Vector3.zero, Color.blue, 2, 0.02f, 45);
+            VisualDebug.DrawCross(Vector3.zero, new Color(0, 0, 1), 2, 0.02f, 45);
             var ends = Engine.AllObjects.Select(o => o.GetComponent<LineRenderer>()).Where(l => l != null).Select(l => l.GetPosition(1)).ToList();
             float d = (float)Math.Sqrt(0.5);
             Assert.Equal(4, ends.Count);

@@ -17,10 +17,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> _listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() { _listeners.Clear(); }
-
-        public int listenerCount { get { return _listeners.Count; } }
-
         /// <summary>Each listener is called; one that throws is logged (as the engine's event system does) and the others still run.</summary>
         internal void InvokeAll(params object[] args)
         {
@@ -35,14 +31,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
         public void Invoke() { InvokeAll(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(arg0); }
     }
 }
@@ -50,68 +44,29 @@ namespace UnityEngine.Events
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
-
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get { return FindObjectOfType<EventSystem>(); } }
-    }
 }
 
 namespace UnityEngine.UI
 {
-    /// <summary>The alpha a graphic is drawn with, faded by CrossFadeAlpha over game time.</summary>
-    public class CanvasRenderer
-    {
-        private float _from = 1f;
-        private float _to = 1f;
-        private float _start;
-        private float _duration;
-
-        public float GetAlpha()
-        {
-            if (_duration <= 0f || Time.time >= _start + _duration) return _to;
-            return Mathf.Lerp(_from, _to, (Time.time - _start) / _duration);
-        }
-
-        public void SetAlpha(float alpha) { _from = _to = alpha; _duration = 0f; }
-
-        internal void FadeTo(float alpha, float duration)
-        {
-            _from = GetAlpha();
-            _to = alpha;
-            _start = Time.time;
-            _duration = duration;
-        }
-    }
-
     public class Graphic : UIBehaviour
     {
         private Color _color = Color.white;
-        [NonSerialized] private CanvasRenderer _canvasRenderer;
 
         public virtual Color color { get { return _color; } set { _color = value; } }
 
-        public CanvasRenderer canvasRenderer { get { return _canvasRenderer ?? (_canvasRenderer = new CanvasRenderer()); } }
-
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-        /// <summary>Fades the drawn alpha to alpha over duration seconds (at once when 0).</summary>
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.FadeTo(alpha, duration); }
+        /// <summary>Nothing is drawn, so nothing fades.</summary>
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         private Sprite _sprite;
         private float _fillAmount = 1f;
-        private Type _type = Type.Simple;
 
         public Sprite sprite { get { return _sprite; } set { _sprite = value; } }
         public float fillAmount { get { return _fillAmount; } set { _fillAmount = Mathf.Clamp01(value); } }
-        public Type type { get { return _type; } set { _type = value; } }
     }
 
     public class RawImage : MaskableGraphic
@@ -124,10 +79,8 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         private string _text = "";
-        private int _fontSize = 14;
 
         public virtual string text { get { return _text; } set { _text = value ?? ""; } }
-        public int fontSize { get { return _fontSize; } set { _fontSize = value; } }
     }
 
     public class Selectable : UIBehaviour
@@ -152,15 +105,10 @@ namespace UnityEngine.UI
         public class OptionData
         {
             private string _text;
-            private Sprite _image;
 
-            public OptionData() { }
             public OptionData(string text) { _text = text; }
-            public OptionData(Sprite image) { _image = image; }
-            public OptionData(string text, Sprite image) { _text = text; _image = image; }
 
             public string text { get { return _text; } set { _text = value; } }
-            public Sprite image { get { return _image; } set { _image = value; } }
         }
 
         public class DropdownEvent : UnityEvent<int> { }
@@ -191,26 +139,12 @@ namespace UnityEngine.UI
     {
         public class SubmitEvent : UnityEvent<string> { }
 
-        public class OnChangeEvent : UnityEvent<string> { }
-
         private string _text = "";
         [NonSerialized] private SubmitEvent _onEndEdit = new SubmitEvent();
-        [NonSerialized] private OnChangeEvent _onValueChanged = new OnChangeEvent();
 
         public SubmitEvent onEndEdit { get { return _onEndEdit; } set { _onEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
 
-        /// <summary>Setting a new text fires onValueChanged (ending the edit, onEndEdit, is the host's part).</summary>
-        public string text
-        {
-            get { return _text; }
-            set
-            {
-                string next = value ?? "";
-                if (next == _text) return;
-                _text = next;
-                _onValueChanged.Invoke(_text);
-            }
-        }
+        /// <summary>Ending the edit, onEndEdit, is the host's part.</summary>
+        public string text { get { return _text; } set { _text = value ?? ""; } }
     }
 }
