@@ -94,7 +94,7 @@ namespace Host
             Image quartImage = At(Image("QuartImage", canvas, null), 300f, 130f, 200f, 200f);
 
             // ---- the home window: the level selector ----
-            GameObject homeWindow = Window("HomePopupWindow", canvas, 1500f, 1000f);
+            GameObject homeWindow = Scenes.Window("HomePopupWindow", canvas, null, 1500f, 1000f);
             At(Text("HomePopupWindowTitle", homeWindow, "Niveaux"), 960f, 980f, 600f, 60f);
             Sprite normalLevel = Sprite("NormalLevel");
             Sprite selectedLevelSprite = Sprite("SelectedLevel");
@@ -166,32 +166,32 @@ namespace Host
             Button closeHome = At(Button("CloseHome", homeWindow, null), 1660f, 1000f, 60f, 60f);
 
             // ---- the instruction window (help), with its two ready buttons (one per player) ----
-            GameObject instructionWindow = Window("PopupInstructionWindow", canvas, 1300f, 850f);
+            GameObject instructionWindow = Scenes.Window("PopupInstructionWindow", canvas, null, 1300f, 850f);
             Text instructionTitle = At(Text("PopupInstructionTitle", instructionWindow), 960f, 900f, 1000f, 60f);
             Text instructionText = At(Text("PopupInstructionText", instructionWindow), 960f, 620f, 1200f, 420f);
             GameObject instructionImage = Make("PopupInstructionImage", instructionWindow);
             instructionImage.AddComponent<RectTransform>();
             instructionImage.AddComponent<RawImage>();
-            Place(instructionImage.transform, 960f, 300f, 500f, 220f);
+            At(instructionImage.transform, 960f, 300f, 500f, 220f);
             GameObject ready1 = At(Button("Ready1", instructionWindow, () => selector.rdyButton1Pressed()), 420f, 200f, 200f, 70f).gameObject;
             GameObject ready2 = At(Button("Ready2", instructionWindow, () => selector.rdyButton2Pressed()), 1500f, 200f, 200f, 70f).gameObject;
             At(Button("CloseInstructions", instructionWindow, () => selector.hidePopupInstructionWindow()), 1570f, 920f, 60f, 60f);
 
             // ---- the victory window (every level done, or a better score) ----
-            GameObject victoryWindow = Window("VictoirePopupWindow", canvas, 1000f, 600f);
+            GameObject victoryWindow = Scenes.Window("VictoirePopupWindow", canvas, null, 1000f, 600f);
             Text victoryText = At(Text("VictoirePopupWindowText", victoryWindow), 960f, 600f, 900f, 300f);
             At(Button("VictoryLink", victoryWindow, () => selector.OpenUrl(LinkUrl)), 760f, 330f, 200f, 60f);
             At(Button("CloseVictory", victoryWindow, () => selector.hidePopupVictoire()), 1160f, 330f, 200f, 60f);
 
             // ---- the menu window (opened when a level, or a group of four in progressive navigation, is done) ----
-            GameObject menuPopup = Window("MenuPopup", canvas, 900f, 500f);
+            GameObject menuPopup = Scenes.Window("MenuPopup", canvas, null, 900f, 500f);
             At(Text("MenuPopupText", menuPopup, "Bravo ! Continuez avec le niveau suivant ou choisissez un niveau."),
                960f, 620f, 800f, 150f);
             Button menuLevels = At(Button("MenuLevels", menuPopup, null), 760f, 380f, 240f, 60f);
             At(Button("CloseMenu", menuPopup, () => menuPopup.SetActive(false)), 1160f, 380f, 240f, 60f);
 
             // ---- the settings code window (a field of SettingsButtonScript the scripts never open) ----
-            GameObject settingsCodeWindow = Window("SettingsCodePopupWindow", canvas, 700f, 400f);
+            GameObject settingsCodeWindow = Scenes.Window("SettingsCodePopupWindow", canvas, null, 700f, 400f);
             Text settingsCodeStar = At(Text("SettingsCodeStarText", settingsCodeWindow, "*"), 960f, 600f, 400f, 60f);
             At(Button("CloseSettingsCode", settingsCodeWindow, () => settingsCodeWindow.SetActive(false)), 960f, 420f, 200f, 60f);
 
@@ -212,8 +212,6 @@ namespace Host
             selector.popupInstructionImage = instructionImage;
             selector.popupInstructionButtons = new[] { ready1, ready2 };
             selector.selectedLevelText = selectedLevel.gameObject;
-            selector.rdyButton1 = false;
-            selector.rdyButton2 = false;
             selector.menuPopup = menuPopup;
             selector.images = images;
             selector.playImages = playImages;
@@ -233,9 +231,6 @@ namespace Host
             selector.selectedMistakeLevel = selectedMistakeLevel;
             selector.interpreterScript = interpreter;
             selector.nbErreursNiveau = levelErrors;
-            selector.showVictoryPopup = true;
-            selector.paramOk = true;
-            selector.seuilErreur = new[] { 0, 14, 39 };
             closeHome.onClick.AddListener(home.closeHomePopupWindow);
             homeButton.onClick.AddListener(home.OnHomeButtonClick);
             menuLevels.onClick.AddListener(() =>
@@ -294,33 +289,12 @@ namespace Host
             return 860f - (i / 4) * 150f;
         }
 
-        /// <summary>A window: a panel at the screen's centre (open: close it once filled).</summary>
-        static GameObject Window(string name, GameObject canvas, float width, float height)
-        {
-            GameObject window = Make(name, canvas);
-            window.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
-            window.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-            window.AddComponent<Image>().sprite = Sprite(name);
-            return window;
-        }
-
         /// <summary>An error badge: an image holding a text NAME + "Text" (the scripts write the count in its first Text).</summary>
         static GameObject Badge(string name, GameObject parent, float x, float y)
         {
             Image badge = At(Image(name, parent, Sprite("ErrorBadge")), x, y, 36f, 36f);
             At(Text(name + "Text", badge.gameObject, "0"), x, y, 36f, 36f);
             return badge.gameObject;
-        }
-
-        static Transform Place(Transform t, float x, float y, float w, float h)
-        {
-            t.position = new Vector3(x, y, 0f);
-            RectTransform rect = t.GetComponent<RectTransform>();
-            if (rect != null)
-            {
-                rect.sizeDelta = new Vector2(w, h);
-            }
-            return t;
         }
     }
 }

@@ -133,14 +133,18 @@ namespace Host
             manager.SetActive(true);
         }
 
-        /// <summary>A window: a panel at the screen's centre with its message (still open: close it after filling).</summary>
-        static GameObject Window(string name, GameObject canvas, string message)
+        /// <summary>
+        /// A window: a panel of width x height at the screen's centre, with its message unless that is null (still
+        /// open: close it after filling). The grid scene's windows are made here too.
+        /// </summary>
+        internal static GameObject Window(string name, GameObject canvas, string message, float width = 1000f, float height = 600f)
         {
             GameObject window = Make(name, canvas);
-            window.AddComponent<RectTransform>().sizeDelta = new Vector2(1000f, 600f);
+            window.AddComponent<RectTransform>().sizeDelta = new Vector2(width, height);
             window.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             window.AddComponent<Image>().sprite = Sprite(name);
-            At(Text(name + "Text", window, message), Screen.width / 2f, Screen.height / 2f + 100f, 900f, 200f);
+            if (message != null)
+                At(Text(name + "Text", window, message), Screen.width / 2f, Screen.height / 2f + 100f, 900f, 200f);
             return window;
         }
 

@@ -21,9 +21,6 @@ namespace Wintellect.PowerCollections
 
         private int count;
 
-        // Bumped by every change, so an enumeration notices the deque changed under it.
-        private int version;
-
         public Deque()
         {
             buffer = new T[DefaultCapacity];
@@ -55,7 +52,6 @@ namespace Wintellect.PowerCollections
             EnsureRoom(count + 1);
             buffer[(start + count) % buffer.Length] = item;
             count++;
-            version++;
         }
 
         public void AddToFront(T item)
@@ -64,7 +60,6 @@ namespace Wintellect.PowerCollections
             start = (start - 1 + buffer.Length) % buffer.Length;
             buffer[start] = item;
             count++;
-            version++;
         }
 
         /// <summary>
@@ -82,7 +77,6 @@ namespace Wintellect.PowerCollections
                 buffer[(start + count) % buffer.Length] = item;
                 count++;
             }
-            version++;
         }
 
         public T GetAtFront()
@@ -107,7 +101,6 @@ namespace Wintellect.PowerCollections
             buffer[start] = default(T);
             start = (start + 1) % buffer.Length;
             count--;
-            version++;
             return item;
         }
 
@@ -119,7 +112,6 @@ namespace Wintellect.PowerCollections
             var item = buffer[index];
             buffer[index] = default(T);
             count--;
-            version++;
             return item;
         }
 
@@ -128,20 +120,14 @@ namespace Wintellect.PowerCollections
             Array.Clear(buffer, 0, buffer.Length);
             start = 0;
             count = 0;
-            version++;
         }
 
         public IEnumerator<T> GetEnumerator()
         {
-            var startVersion = version;
             for (var i = 0; i < count; i++)
             {
-                if (version != startVersion)
-                    throw new InvalidOperationException("The deque was changed during the enumeration.");
                 yield return buffer[(start + i) % buffer.Length];
             }
-            if (version != startVersion)
-                throw new InvalidOperationException("The deque was changed during the enumeration.");
         }
 
         IEnumerator IEnumerable.GetEnumerator()

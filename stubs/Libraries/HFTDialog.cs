@@ -18,10 +18,6 @@ public class HFTDialog : MonoBehaviour
 
     public const string OkButtonName = "HFTDialogOK";
 
-    public string Title;
-
-    public string Message;
-
     private Action callback;
 
     // The title, message and OK objects, destroyed with the dialog.
@@ -37,8 +33,6 @@ public class HFTDialog : MonoBehaviour
     {
         var dialogObject = new GameObject(DialogName);
         var dialog = dialogObject.AddComponent<HFTDialog>();
-        dialog.Title = title;
-        dialog.Message = message;
         dialog.callback = callback;
 
         dialog.AddText(TitleName, title);

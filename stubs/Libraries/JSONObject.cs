@@ -122,19 +122,12 @@ namespace JSONObjectLibrary
 
         /// <summary>
         /// Gives the field that value, replacing the field's value when it exists, adding the field
-        /// at the end otherwise. A null value is stored as JSON null. This value, when JSON null,
-        /// becomes an object first.
+        /// at the end otherwise. A null value is stored as JSON null.
         /// </summary>
         public void SetField(string name, JSONObject value)
         {
             if (name == null)
                 throw new ArgumentNullException(nameof(name));
-            if (kind == Kind.Null)
-            {
-                kind = Kind.Object;
-                keys = new List<string>();
-                list = new List<JSONObject>();
-            }
             if (kind != Kind.Object)
                 throw new InvalidOperationException("JSONObject: SetField on a value that is not an object.");
             var field = value ?? NullValue();
@@ -165,28 +158,24 @@ namespace JSONObjectLibrary
             }
         }
 
-        /// <summary>A number's value as a float; a string holding a number is read as one; 0 otherwise.</summary>
+        /// <summary>A number's value as a float; 0 otherwise.</summary>
         public float f
         {
             get
             {
                 if (kind == Kind.Number)
                     return numberIsInteger ? integer : (float)number;
-                if (kind == Kind.String && TryParseNumber(str, out var value))
-                    return (float)value;
                 return 0f;
             }
         }
 
-        /// <summary>A number's value as a long (a fraction is dropped); a string holding a number is read as one; 0 otherwise.</summary>
+        /// <summary>A number's value as a long (a fraction is dropped); 0 otherwise.</summary>
         public long i
         {
             get
             {
                 if (kind == Kind.Number)
                     return integer;
-                if (kind == Kind.String && TryParseNumber(str, out var value))
-                    return ToLong(value);
                 return 0L;
             }
         }
@@ -335,12 +324,6 @@ namespace JSONObjectLibrary
                 builder.Append(integer.ToString(CultureInfo.InvariantCulture));
                 return;
             }
-            // JSON has no NaN nor infinities: they are written as strings, which f and i read back.
-            if (double.IsNaN(number) || double.IsInfinity(number))
-            {
-                WriteString(builder, number.ToString(CultureInfo.InvariantCulture));
-                return;
-            }
             var text = numberIsFloat
                 ? ((float)number).ToString("R", CultureInfo.InvariantCulture)
                 : number.ToString("R", CultureInfo.InvariantCulture);
@@ -370,12 +353,6 @@ namespace JSONObjectLibrary
                 }
             }
             builder.Append('"');
-        }
-
-        private static bool TryParseNumber(string text, out double value)
-        {
-            value = 0;
-            return text != null && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         }
 
         // The whole part of the value, clamped to the range of a long (NaN gives 0).
