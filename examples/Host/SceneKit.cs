@@ -13,7 +13,6 @@ namespace Host
         {
             GameObject go = Make("Main Camera", null, "MainCamera");
             UnityEngine.Camera cam = go.AddComponent<UnityEngine.Camera>();
-            cam.orthographic = true;
             cam.orthographicSize = 5f;
             go.transform.position = new Vector3(0f, 0f, -10f);
             return go;

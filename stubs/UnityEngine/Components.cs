@@ -9,7 +9,6 @@ namespace UnityEngine
     /// <summary>A camera looking along its forward axis; orthographic projection, aspect from Screen.</summary>
     public class Camera : Behaviour
     {
-        private bool _orthographic = true;
         private float _orthographicSize = 5f;
         private float _nearClipPlane = 0.3f;
 
@@ -28,7 +27,6 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
         public int pixelWidth { get { return Screen.width; } }
@@ -311,7 +309,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode2D { Force = 0, Impulse = 1 }
+    public enum ForceMode2D { Impulse = 1 }
 
     /// <summary>The body's settings only: nothing is simulated, forces are taken and ignored.</summary>
     public class Rigidbody2D : Component
@@ -322,8 +320,8 @@ namespace UnityEngine
         public float gravityScale { get { return _gravityScale; } set { _gravityScale = value; } }
         public bool useAutoMass { get { return _useAutoMass; } set { _useAutoMass = value; } }
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) { }
+        public void AddForce(Vector2 force, ForceMode2D mode) { }
 
-        public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
+        public void AddTorque(float torque, ForceMode2D mode) { }
     }
 }

@@ -11,10 +11,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -24,7 +20,6 @@ namespace UnityEngine
         internal static Vector3 _mousePosition;
         internal static readonly bool[] _mouseDown = new bool[3];
         internal static readonly bool[] _mouseHeld = new bool[3];
-        internal static readonly bool[] _mouseUp = new bool[3];
         internal static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
         internal static float _scroll;
 
@@ -53,7 +48,7 @@ namespace UnityEngine
 
         internal static void ClearFrame()
         {
-            for (int i = 0; i < 3; i++) { _mouseDown[i] = false; _mouseUp[i] = false; }
+            for (int i = 0; i < 3; i++) _mouseDown[i] = false;
             _keysDown.Clear();
             _scroll = 0f;
         }

@@ -328,7 +328,7 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        /// <summary>#RRGGBB or #RRGGBBAA.</summary>
+        /// <summary>#RRGGBB.</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 1f);
@@ -338,9 +338,9 @@ namespace UnityEngine
             string hex = s.Substring(1);
             foreach (char c in hex)
                 if (!Uri.IsHexDigit(c)) return false;
-            if (hex.Length != 6 && hex.Length != 8) return false;
+            if (hex.Length != 6) return false;
             float Channel(int i) { return int.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber) / 255f; }
-            color = new Color(Channel(0), Channel(1), Channel(2), hex.Length == 8 ? Channel(3) : 1f);
+            color = new Color(Channel(0), Channel(1), Channel(2), 1f);
             return true;
         }
     }
@@ -387,11 +387,10 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
 
-        public Vector3 center { get { return _center; } set { _center = value; } }
-        public Vector3 size { get { return _extents * 2f; } set { _extents = value * 0.5f; } }
-        public Vector3 extents { get { return _extents; } set { _extents = value; } }
-        public Vector3 min { get { return _center - _extents; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return _center + _extents; } set { SetMinMax(min, value); } }
+        public Vector3 center { get { return _center; } }
+        public Vector3 size { get { return _extents * 2f; } }
+        public Vector3 min { get { return _center - _extents; } }
+        public Vector3 max { get { return _center + _extents; } }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
@@ -422,8 +421,8 @@ namespace UnityEngine
 
         public Ray(Vector3 origin, Vector3 direction) { _origin = origin; _direction = direction.normalized; }
 
-        public Vector3 origin { get { return _origin; } set { _origin = value; } }
-        public Vector3 direction { get { return _direction; } set { _direction = value.normalized; } }
+        public Vector3 origin { get { return _origin; } }
+        public Vector3 direction { get { return _direction; } }
     }
 
     /// <summary>A set of layers as bits; the layer names are the project's.</summary>

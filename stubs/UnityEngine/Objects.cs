@@ -12,20 +12,11 @@ namespace UnityEngine
     public class Object
     {
         private static int _nextId;
-        private int _id = ++_nextId;
+        private readonly int _id = ++_nextId;
         private string _name = "";
         internal bool _destroyed;
 
         public virtual string name { get { return _name; } set { _name = value; } }
-
-        /// <summary>A copy of a plain asset (not a GameObject or component) with its own identity.</summary>
-        internal Object CopyAsset()
-        {
-            Object copy = (Object)MemberwiseClone();
-            copy._id = ++_nextId;
-            copy._name = _name + "(Clone)";
-            return copy;
-        }
 
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
 
@@ -64,9 +55,9 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static Object Instantiate(Object original) { return Cloner.Clone(original, null); }
+        public static Object Instantiate(Object original) { return Cloner.Clone(original); }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
         /// <summary>The components of that type on active objects, in creation order.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -82,7 +73,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
     }
 
     public sealed class GameObject : Object
@@ -424,15 +414,14 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    /// <summary>A running routine; yielding it waits until it ends.</summary>
+    /// <summary>A running routine.</summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal IEnumerator routine;
         internal bool done;
         internal long readyFrame;
         internal double readyTime;
-        internal Coroutine waitFor;
 
         internal Coroutine() { }
     }
