@@ -36,7 +36,7 @@ namespace Tests
             var commands = new List<string>();
             for (int k = 0; k < seconds / 0.1; k++)
             {
-                commands.AddRange(feet.Select((f, i) => $"touch {i} {N(f.x + offset(k, i).dx)} {N(f.y + offset(k, i).dy)}"));
+                commands.AddRange(feet.Select((f, i) => (f, d: offset(k, i))).Select((p, i) => $"touch {i} {N(p.f.x + p.d.dx)} {N(p.f.y + p.d.dy)}"));
                 commands.Add("frames 5");
             }
             commands.AddRange(feet.Select((f, i) => "release " + i));
@@ -166,13 +166,14 @@ namespace Tests
             (at.x - width / 3, at.y - height / 3), (at.x + 2 * width / 3, at.y - height / 3), (at.x - width / 3, at.y + 2 * height / 3)
         };
 
-        /// <summary>The feet saved in a shape file, checked against the piece's feet around (0, 0) to within 1 px.</summary>
-        static void AssertSavedFeet(string file, (double, double)[] expected)
+        /// <summary>The shape file's number, and its feet checked against the piece's feet around (0, 0) to within 1 px.</summary>
+        static void AssertSavedFeet(string file, int numero, (double, double)[] expected)
         {
             using (var saved = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 JsonElement root = saved.RootElement;
                 Assert.Equal("1920x1080", root.GetProperty("resolution").GetString());
+                Assert.Equal(numero, root.GetProperty("numero").GetInt32());
                 Assert.Equal(expected.Length, root.GetProperty("pied").GetInt32());
                 var feet = root.GetProperty("sommets").EnumerateArray()
                                .Select(s => (x: s.GetProperty("x").GetDouble(), y: s.GetProperty("y").GetDouble())).ToArray();
@@ -211,7 +212,7 @@ namespace Tests
                 screen = h.Run("select ChoixObjet 3", "press Enregistrer");
                 string file = Path.Combine(h.StreamingAssets, "forme", "forme_4.json");
                 Assert.Contains("dialog \"Enregistrement terminé\": \"Le fichier \\n" + file, screen);
-                AssertSavedFeet(file, Piece((0, 0)));
+                AssertSavedFeet(file, 4, Piece((0, 0)));
 
                 // Recommencer, then a piece whose foot 0 jumps 12 px and back: less steady than the
                 // tolerance the first shape was given.
@@ -221,7 +222,7 @@ namespace Tests
                     h.Run(Moving(13, (k, i) => (i == 0 ? 12 * (k % 2) : 0, 0), Piece(spot, 100, 70)));
                 }
                 h.Run("select ChoixObjet 4", "press Enregistrer");
-                AssertSavedFeet(Path.Combine(h.StreamingAssets, "forme", "forme_5.json"), Piece((0, 0), 100, 70));
+                AssertSavedFeet(Path.Combine(h.StreamingAssets, "forme", "forme_5.json"), 5, Piece((0, 0), 100, 70));
 
                 var tracking = new Session("tracking");
                 foreach (var (foot, i) in Piece((800, 500)).Select((f, i) => (f, i)))
