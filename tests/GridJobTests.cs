@@ -218,6 +218,17 @@ namespace Tests
             // The improvement path (scoreAmeliore) was not taken: its one-time victory window is still unused.
             Assert.True(selector.showVictoryPopup);
             Assert.Contains("<type>Fin niveau 0</type>", Trace(h));
+            // Issue 17.12: the stored best count stays.
+            Assert.Contains("nbErreurParNiveau0\t0", File.ReadAllText(Path.Combine(h.PersistentData, "PlayerPrefs.txt")));
+        }
+
+        // Issue 17.17: the last level passed while the first is not done leads to the first.
+        [Fact]
+        public void LastLevelPassedLeadsBackToTheFirst()
+        {
+            var h = Play(ClavierSouris, navigation: Libre, mode: Correction);
+            h.Run("press HomeButton", "press Level20", "wait 12");
+            Assert.Matches("<type>Fin niveau 19</type>.*\r\n<event><type>Debut niveau 0</type>", Trace(h));
         }
 
         // Issue 9.2: two seconds after a move, the occupied cell shows the faded colour.

@@ -115,6 +115,16 @@ namespace Tests
             }, instructions.Select(Decrire));
         }
 
+        // A step into another piece's cell is not taken: the piece stops behind it, which stays.
+        [Fact]
+        public void UnPionSArreteDevantUnAutre()
+        {
+            var instructions = Evaluer("déplacer objet numéro 1 vers l'avant de 3 cases\n" +
+                                       "si devant objet numéro 2 == 1 :\n\ttourner objet numéro 2 vers sa droite\n");
+
+            Assert.Equal((3, "mouvement", 2, Movement.TurnRight, 2), Decrire(instructions.Last()));
+        }
+
         [Theory]
         [InlineData("i = 1\ndéplacer objet numéro 1 vers lavant\n", typeof(SyntaxError), "[line 2, column 24]")]
         [InlineData("i = 1\ndéplacer objet numéro 1 vers l'avant de n cases\n", typeof(NameError), "[line 2]")]

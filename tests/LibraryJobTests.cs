@@ -153,6 +153,7 @@ namespace Tests
             Assert.Equal(5, v.taille, 9);
             Vecteur unit = new Vecteur(new Sommet(0, 0), new Sommet(10, 0)).getNormalise();
             Assert.Equal(0, unit.produitScalaire(new Vecteur(new Sommet(2, 2), new Sommet(2, 5))), 9);
+            Assert.Equal(0.6, v.produitScalaire(new Vecteur(new Sommet(0, 0), new Sommet(7, 0))), 9);
             Vecteur sum = v.add(new Vecteur(new Sommet(0, 0), new Sommet(-3, -4)));
             Assert.Equal(0, sum.taille, 9);
 

@@ -92,6 +92,7 @@ namespace Tests
                 Assert.Equal(20, entry.GetProperty("Precision").GetDouble(), 3);
             }
             Assert.Contains("calibration check centre (960, 540)", screen);
+            string checkText = Regex.Match(screen, "text IndicationText .*").Value;
             Assert.StartsWith("scene calibration", h.Run(Hold(1.5, SquareAround(960, 540, 110))));
             Assert.StartsWith("scene menu", h.Run(Hold(3.2, SquareAround(960, 540, 110))));
 
@@ -99,6 +100,7 @@ namespace Tests
             var again = new Session("calibration");
             again.Execute("frames 2");
             screen = again.Show();
+            Assert.Contains(checkText, screen);
             Assert.Contains("calibration check centre", screen);
             Assert.DoesNotContain("calibration target", screen);
         }
@@ -251,6 +253,9 @@ namespace Tests
                 screen = h.Run(Moving(13, (k, i) => (tremor.Next(2), tremor.Next(2)), Piece(spot)));
             }
             Assert.Contains("text Informations (910, 440): \"forme :7 prec (", screen);
+
+            // Avancer once all seven are done starts a new capture at the first spot.
+            Assert.Contains("text Centre (960, 540): \"ici\"", h.Run("press Avancer"));
         }
 
         /// <summary>The piece at the spot, foot 0 sliding 60 px back and forth along x alone for 520 samples, then lifted.</summary>

@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Stores one calibration per screen resolution in a single JSON file under the streaming assets
-/// folder, keyed by ResolutionKey such as "1920x1080".
+/// folder (the persistent data folder on Android and iOS, where streaming assets are read-only),
+/// keyed by ResolutionKey such as "1920x1080".
 /// </summary>
 public static class CalibrationManager
 {
@@ -17,7 +18,8 @@ public static class CalibrationManager
   /// </summary>
   public static string ResolutionKey => Screen.width + "x" + Screen.height;
 
-  static string CalibrationPath => Path.Combine(Application.streamingAssetsPath, "calibration.json");
+  static string CalibrationPath => Path.Combine(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer
+                                                ? Application.persistentDataPath : Application.streamingAssetsPath, "calibration.json");
 
   public static CalibrationConfiguration LoadConfiguration()
   {

@@ -109,6 +109,11 @@ public class CalibrationScript : MonoBehaviour
 
   void Start()
   {
+    // Already calibrated in Awake: the corner targets are not used.
+    if (_calibrationSucceeded)
+    {
+      return;
+    }
     // Opposite corners give the span between the targets, used as the scan target's scale.
     ScanCorner.transform.localScale = _cornerPositions[0] - _cornerPositions[2];
     CurrentCorner = 0;

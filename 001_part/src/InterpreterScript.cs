@@ -113,7 +113,7 @@ public class InterpreterScript : MonoBehaviour
     public void niveauSuivant()
     {
         // When every level is done the index is not advanced, so the same level is loaded again
-        // after the victory popup.
+        // after the victory popup. After the last level the first one comes next.
         if (reussiteParNiveau.Sum() == NBNIVEAUX)
         {
             Trace.ajouterEvt("Fin Session " + PlayerPrefs.GetString("sessionId"),"Tous les niveaux réussis");
@@ -121,7 +121,7 @@ public class InterpreterScript : MonoBehaviour
         }
         else
         {
-            niveauCourant++;
+            niveauCourant = (niveauCourant + 1) % NBNIVEAUX;
         }
         
         chargerNiveau(niveauCourant);
@@ -147,14 +147,15 @@ public class InterpreterScript : MonoBehaviour
         var scriptName = scriptNames[niveauCourant];
         string fullScriptName = "";
         fullScriptName = scriptName + ScriptExtension;
-        afficherSourceScript(fullScriptName);
+        var source = afficherSourceScript(fullScriptName);
         
         var gridConfiguration = new GridConfiguration(scriptName);
         GridScript.GridConfig = gridConfiguration;
         GridScript.Interpreter = this;
         GridScript.initialise(formeModeles);
         
-        var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(fullScriptName, Encoding.UTF8));
+        // The script is parsed from the text already read, which may have come from a URL.
+        var lexer = new TangibleScriptCSharpLexer(new AntlrInputStream(source));
         lexer.AddErrorListener(new DebugErrorListener<int>());
         var parser = new TangibleScriptCSharpParser(new CommonTokenStream(lexer));
         parser.AddErrorListener(new DebugErrorListener<IToken>());
@@ -193,7 +194,7 @@ public class InterpreterScript : MonoBehaviour
         }
     }
 
-    private void afficherSourceScript(string scriptName)
+    private string afficherSourceScript(string scriptName)
     {
         var interpret = GameObject.FindGameObjectWithTag("Interpret");
 
@@ -217,6 +218,7 @@ public class InterpreterScript : MonoBehaviour
             www.SendWebRequest ();
             while(!www.isDone) {} // wait until the file is downloaded
             fileContent = www.downloadHandler.text;
+            www.Dispose();
         }
         else {
             fileContent = File.ReadAllText(scriptName);
@@ -244,6 +246,7 @@ public class InterpreterScript : MonoBehaviour
         }
         
         TransformToFit();
+        return fileContent;
     }
 
     // Update is called once per frame
@@ -545,7 +548,7 @@ public class InterpreterScript : MonoBehaviour
     {
         var currentInstruction = this._uncheckedInstructions.RemoveFromFront();
         // Instruction line numbers start at 1, so they are shifted to index the CODE text objects.
-        var test = GameObject.FindGameObjectsWithTag("CODE")[currentInstruction.LineNumber - 1].GetComponent<TextMesh>();
+        var test = this.GetComponentsInChildren<TextMesh>()[currentInstruction.LineNumber - 1];
         var code = test.text + ";" + _currentMovementCount + ";" + currentInstruction.LineNumber;
         Trace.ajouterEvt("Instruction reussie",code);
         this._correctInstructions.AddToBack(currentInstruction);
@@ -680,8 +683,11 @@ public class InterpreterScript : MonoBehaviour
             {
             }
            
-            nbErreurParNiveau[niveauCourant] = nbErreurNiveauCourant;
-            PlayerPrefs.SetInt("nbErreurParNiveau" + niveauCourant, nbErreurParNiveau[niveauCourant]);
+            if (nbErreurNiveauCourant < nbErreurParNiveau[niveauCourant])
+            {
+                nbErreurParNiveau[niveauCourant] = nbErreurNiveauCourant;
+                PlayerPrefs.SetInt("nbErreurParNiveau" + niveauCourant, nbErreurParNiveau[niveauCourant]);
+            }
 
             if (out_old > i)
             {
@@ -796,6 +802,7 @@ public class InterpreterScript : MonoBehaviour
             www.SendWebRequest ();
             while(!www.isDone) {} // wait until the file is downloaded
             obj = new JSONObjectLibrary.JSONObject(www.downloadHandler.text, -2, false, false);
+            www.Dispose();
         }
         else
         {

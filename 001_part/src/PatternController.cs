@@ -80,15 +80,15 @@ public class PatternController : MonoBehaviour
         {
             angleObject = 270;
         }
-        else if (angle > 112.5f && angle <= 158.5f)
+        else if (angle > 112.5f && angle <= 157.5f)
         {
             angleObject = 225;
         }
-        else if (angle > 158.5f || angle <= -158.5f)
+        else if (angle > 157.5f || angle <= -157.5f)
         {
             angleObject = 180;
         }
-        else if (angle > -158.5 && angle <= -112.5f)
+        else if (angle > -157.5 && angle <= -112.5f)
         {
             angleObject = 135;
         }

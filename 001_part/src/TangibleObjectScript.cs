@@ -344,8 +344,8 @@ public class TangibleObjectScript : MonoBehaviour
                 _objectRotation = (_objectRotation + 315) % 360;
                 mvt = Movement.TurnCCW;
             }
-            // In simulation the logical rotation is restored, and ApplyMovement is left to change
-            // it.
+            // In simulation the logical rotation is restored: the square processor has already set
+            // it, and ApplyMovement only turns the arrow.
             if(Simul)
             {
                 _objectRotation =_objectRotationOrigine;

@@ -24,22 +24,21 @@ public class Trace
         string file = Path.Combine(Application.streamingAssetsPath, nomFic);
 
         // On WebGL the file is read, the new line is appended, and the whole text is written back
-        // through UnityWebRequest, with a busy wait while each request runs.
+        // through UnityWebRequest; each step runs when the previous request has completed, since a
+        // wait would block the only thread the requests run on.
         if (Application.platform == RuntimePlatform.WebGLPlayer)
         {
 
             string fileP = Path.Combine(Application.persistentDataPath, nomFic);
 
             var request = UnityWebRequest.Get(fileP);
-            request.SendWebRequest();
-
-            while (!request.isDone) { }
-
-            String data2 = request.downloadHandler.text + str;
-            request = UnityWebRequest.Put(fileP, data2);
-            request.SendWebRequest();
-
-            while (!request.isDone) { }
+            request.SendWebRequest().completed += lecture =>
+            {
+                String data2 = request.downloadHandler.text + str;
+                request.Dispose();
+                var ecriture = UnityWebRequest.Put(fileP, data2);
+                ecriture.SendWebRequest().completed += fin => ecriture.Dispose();
+            };
         }
         else
         {

@@ -33,9 +33,10 @@ public class VisualDebug
         var lineMaterial = new Material(Shader.Find("Sprites/Default")) { color = lineColor };
         line.material = lineMaterial;
         
-        // The line is destroyed after one fixed timestep, so it has to be drawn again every frame
-        // to stay visible.
+        // The line and its material are destroyed after one fixed timestep, so it has to be drawn
+        // again every frame to stay visible.
         MonoBehaviour.Destroy(lineObject, Time.fixedDeltaTime);
+        MonoBehaviour.Destroy(lineMaterial, Time.fixedDeltaTime);
     }
 
     /// <summary>
@@ -61,8 +62,9 @@ public class VisualDebug
         point.GetComponent<SpriteRenderer>().material.color = color;
         point.transform.localScale = new Vector3(size, size);
         
-        // Lasts one fixed timestep, like the lines.
+        // Lasts one fixed timestep, like the lines, with the material copy made above.
         MonoBehaviour.Destroy(point, Time.fixedDeltaTime);
+        MonoBehaviour.Destroy(point.GetComponent<SpriteRenderer>().material, Time.fixedDeltaTime);
     }
 
     /// <summary>

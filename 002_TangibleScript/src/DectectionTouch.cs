@@ -186,7 +186,7 @@ public class DectectionTouch : MonoBehaviour
         if (this.numeroCapture == 7)
         {
             //--- remettre à zéro pour recommencer
-            this.initValeurs();
+            this.restart();
         }
         else
         {

@@ -70,11 +70,11 @@ public class Vecteur
      */
     public double produitScalaire(Vecteur autre)
     {
-        // Gives the cosine only if this starts at the origin with length 1. For unit u and v,
+        // Both vectors are normalised, so this gives the cosine. For unit u and v,
         // |u−v|² = 2 − 2u·v. Example: u=(1,0) and v=(0,1) give a squared distance of 2 and a
         // result of 0.
         Vecteur normaux = autre.getNormalise();
-        Vecteur intermediaire = new Vecteur(this.fin, normaux.fin);
+        Vecteur intermediaire = new Vecteur(this.getNormalise().fin, normaux.fin);
         return (2 - (intermediaire.taille * intermediaire.taille)) / 2;
     }
 

@@ -6,7 +6,11 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction { }
+    public class AsyncOperation : YieldInstruction
+    {
+        /// <summary>The operations here are done when they start, so a handler runs as it is added.</summary>
+        public event Action<AsyncOperation> completed { add { value(this); } remove { } }
+    }
 }
 
 namespace UnityEngine.Networking
@@ -25,7 +29,7 @@ namespace UnityEngine.Networking
         internal byte[] _data;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPUT = "PUT";
@@ -85,6 +89,9 @@ namespace UnityEngine.Networking
             _isDone = true;
             return new UnityWebRequestAsyncOperation();
         }
+
+        /// <summary>Nothing native is held here.</summary>
+        public void Dispose() { }
 
         /// <summary>A plain path, or a file:// address; null for any other address.</summary>
         private static string LocalPath(string address)

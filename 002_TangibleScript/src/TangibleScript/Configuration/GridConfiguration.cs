@@ -35,6 +35,7 @@ namespace TangibleScript.Configuration{
 				}
 
 				this.jsonObject = new JSONObject(www.downloadHandler.text);
+				www.Dispose();
 			}
 			else{
 				// Standalone
@@ -60,7 +61,8 @@ namespace TangibleScript.Configuration{
 				// distinguishable.
 				Color color = UnityEngine.Random.ColorHSV(0, 1, 0.4f, 0.6f, 0.7f, 0.9f);
 				if(tangibleObject.keys.Contains("Color")){
-					ColorUtility.TryParseHtmlString(tangibleObject["Color"].str,out color);
+					if(!ColorUtility.TryParseHtmlString(tangibleObject["Color"].str,out color))
+						throw new GridConfigurationError("The color of object number " + number + " is incorrect");
 				}
 
 				int rotation = (int)tangibleObject["Rotation"].i;

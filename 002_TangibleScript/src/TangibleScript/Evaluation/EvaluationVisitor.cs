@@ -201,11 +201,12 @@ namespace TangibleScript.Evaluation
             try {
                 var exprs = context.expr();
                 // Chained comparisons hold only if every pair holds: 1 < 2 < 3 checks 1 < 2, then
-                // 2 < 3. Each inner operand is visited twice, once as right and once as left.
+                // 2 < 3. Each inner operand is visited once, its value kept as the next left.
+                var right = Visit(exprs[0]);
                 for (var i = 0; i < operators.Length; i++) {
                     var op = operators[i];
-                    var left = Visit(exprs[i]);
-                    var right = Visit(exprs[i + 1]);
+                    var left = right;
+                    right = Visit(exprs[i + 1]);
 
                     // Equality works on any value type; the ordering operators need integers.
                     if (op.EQUALS() != null && !left.Equals(right))

@@ -174,9 +174,9 @@ namespace TangibleScript.Evaluation{
                 Vector2 caseArrivee = calculDevant(positionCaseTangible,dir);
                 int x = (int)caseArrivee.x;
                 int y = (int)caseArrivee.y;
-                // A step that would leave the grid is only logged. The piece stays put and any
-                // remaining steps are still tried.
-                if(y<this.hauteur && x<this.largeur && y>-1 && x>-1){
+                // A step that would leave the grid or enter another piece's cell is only logged. The
+                // piece stays put and any remaining steps are still tried.
+                if(y<this.hauteur && x<this.largeur && y>-1 && x>-1 && grille[y,x] == 0){
                     grille[posX,posY] = 0;
                     grille[y,x] = num;
                 }
