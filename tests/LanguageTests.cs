@@ -49,7 +49,7 @@ namespace Tests
         /// <summary>Reads, parses and evaluates a level's script as InterpreterScript.chargerNiveau does.</summary>
         private static List<Instruction> EvaluerNiveau(string nomScript, GridConfiguration gridConfiguration)
         {
-            var lexer = new TangibleScriptCSharpLexer(new AntlrFileStream(nomScript + ".tsc", Encoding.UTF8));
+            var lexer = new TangibleScriptCSharpLexer(new AntlrInputStream(File.ReadAllText(nomScript + ".tsc")));
             lexer.AddErrorListener(new DebugErrorListener<int>());
             var parser = new TangibleScriptCSharpParser(new CommonTokenStream(lexer));
             parser.AddErrorListener(new DebugErrorListener<IToken>());
