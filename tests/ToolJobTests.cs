@@ -93,6 +93,7 @@ namespace Tests
             }
             Assert.Contains("calibration check centre (960, 540)", screen);
             string checkText = Regex.Match(screen, "text IndicationText .*").Value;
+            Assert.Contains("Calibration terminée", checkText);
             Assert.StartsWith("scene calibration", h.Run(Hold(1.5, SquareAround(960, 540, 110))));
             Assert.StartsWith("scene menu", h.Run(Hold(3.2, SquareAround(960, 540, 110))));
 
