@@ -237,9 +237,9 @@ public class InterpreterScript : MonoBehaviour
             line.tag = "CODE";
 
             var text = line.GetComponent<TextMesh>();
-            String t = fileContent.Split('\n')[i];
-            t = t.Replace("\t", "|   ");
-            text.text = t;
+            String lineText = fileContent.Split('\n')[i];
+            lineText = lineText.Replace("\t", "|   ");
+            text.text = lineText;
             text.characterSize = CharSize;
             text.color = DefaultLineColor;
         }
@@ -356,7 +356,7 @@ public class InterpreterScript : MonoBehaviour
 
     private bool HandleStatFrontInstruction(Instruction instruction)
     {
-        var num = 0;
+        var resultat = 0;
         
         if(!(instruction is DevantInstruction devantInstruction)) return false;
         
@@ -368,19 +368,19 @@ public class InterpreterScript : MonoBehaviour
         // The result is -1 when the front cell is off the grid, and 0 when the cell exists but
         // holds no object. If several objects share the cell, the last one listed wins.
         if (celluleDevant == null)
-            num = -1;
+            resultat = -1;
         else
         {
             foreach (TangibleObjectScript tangObj in TangibleObjectScript.List())
             {
                 if (tangObj.OccupiedCell == celluleDevant)
                 {
-                        num = tangObj.TangibleObjectNumber;
+                        resultat = tangObj.TangibleObjectNumber;
                 }
             }
         }
         
-        devantInstruction.resultat = num;
+        devantInstruction.resultat = resultat;
 
         OnInstructionSuccess();
         
@@ -450,8 +450,8 @@ public class InterpreterScript : MonoBehaviour
 
     private void OnInstructionFailed(TangibleInstruction tangibleInstruction)
     {
-        var test  = GameObject.FindGameObjectsWithTag("CODE")[tangibleInstruction.LineNumber - 1].GetComponent<TextMesh>();
-        var code = test.text + ";" + _currentMovementCount + ";" + tangibleInstruction.LineNumber;
+        var codeLine  = GameObject.FindGameObjectsWithTag("CODE")[tangibleInstruction.LineNumber - 1].GetComponent<TextMesh>();
+        var code = codeLine.text + ";" + _currentMovementCount + ";" + tangibleInstruction.LineNumber;
         Trace.ajouterEvt("Erreur",code);
         nbErreurNiveauCourant++;
         // This is always true after the increment. The per-level error badge is shown from the
@@ -547,8 +547,8 @@ public class InterpreterScript : MonoBehaviour
     {
         var currentInstruction = this._uncheckedInstructions.RemoveFromFront();
         // Instruction line numbers start at 1, so they are shifted to index the CODE text objects.
-        var test = this.GetComponentsInChildren<TextMesh>()[currentInstruction.LineNumber - 1];
-        var code = test.text + ";" + _currentMovementCount + ";" + currentInstruction.LineNumber;
+        var codeLine = this.GetComponentsInChildren<TextMesh>()[currentInstruction.LineNumber - 1];
+        var code = codeLine.text + ";" + _currentMovementCount + ";" + currentInstruction.LineNumber;
         Trace.ajouterEvt("Instruction reussie",code);
         this._correctInstructions.AddToBack(currentInstruction);
         if (GameModeManager.CurrentGameMode.Equals(GameMode.Automatic) || GameModeManager.CurrentGameMode.Equals(GameMode.StepByStep) || GameModeManager.CurrentGameMode.Equals(GameMode.Permissif))
@@ -629,9 +629,9 @@ public class InterpreterScript : MonoBehaviour
         {
             spriteRenderer.color = randomColor;
         });
-        cell.GetComponentsInChildren<TextMesh>().ToList().ForEach(meshRenderer =>
+        cell.GetComponentsInChildren<TextMesh>().ToList().ForEach(textMesh =>
         {
-            meshRenderer.color = randomColor;
+            textMesh.color = randomColor;
         });
         // Gravity starts at zero while the cell is recoloured, and is then enabled just before the
         // impulse.
