@@ -795,44 +795,44 @@ public class InterpreterScript : MonoBehaviour
 
     void ajouterFormeModele(string nomFichier, string resolution)
     {
-        JSONObjectLibrary.JSONObject obj;
+        JSONObjectLibrary.JSONObject formeJson;
         if (nomFichier.Contains("://") || nomFichier.Contains(":///")) {
             UnityWebRequest www = UnityWebRequest.Get (nomFichier);
             www.SendWebRequest ();
             while(!www.isDone) {} // wait until the file is downloaded
-            obj = new JSONObjectLibrary.JSONObject(www.downloadHandler.text, -2, false, false);
+            formeJson = new JSONObjectLibrary.JSONObject(www.downloadHandler.text, -2, false, false);
             www.Dispose();
         }
         else
         {
-            obj = new JSONObjectLibrary.JSONObject(File.ReadAllText(nomFichier), -2, false, false);
+            formeJson = new JSONObjectLibrary.JSONObject(File.ReadAllText(nomFichier), -2, false, false);
         }
         
         
-        var res = obj.GetField("resolution").str;
+        var res = formeJson.GetField("resolution").str;
 
         // Only shape files whose resolution matches the requested one are kept, so shapes for
         // other resolutions are skipped.
         if (!resolution.Equals(res)) return;
         
-        var num = (int) obj.GetField("numero").i;
+        var numero = (int) formeJson.GetField("numero").i;
 
-        var prec = obj.GetField("precision").f;
+        var prec = formeJson.GetField("precision").f;
 
-        var digitOut = new List<Sommet>();
+        var sommets = new List<Sommet>();
 
-        foreach (var sommetJson in obj["sommets"].list)
+        foreach (var sommetJson in formeJson["sommets"].list)
         {
             double x = sommetJson.GetField("x").f;
 
             double y = sommetJson.GetField("y").f;
             
-            digitOut.Add(new Sommet(x, y));
+            sommets.Add(new Sommet(x, y));
         }
 
-        var curForme = new Forme(digitOut);
+        var curForme = new Forme(sommets);
         curForme.precision = prec;
-        curForme.numeroObjet = num;
+        curForme.numeroObjet = numero;
         
         formeModeles.Add(curForme);
     }
