@@ -14,12 +14,12 @@ public class Trace
     /// heure courante, nom et comment
     public static void ajouterEvt(String nom, String comment)
     {
-        String str = "<event><type>"+nom+"</type><time>";
+        String ligne = "<event><type>"+nom+"</type><time>";
 
         DateTime start = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         // The timestamp is in whole UTC seconds since the Unix epoch.
         int time = (int)(DateTime.UtcNow - start).TotalSeconds;
-        str += time+"</time><comment>" + comment + "</comment></event>\r\n";
+        ligne += time+"</time><comment>" + comment + "</comment></event>\r\n";
 
         string file = Path.Combine(Application.streamingAssetsPath, nomFic);
 
@@ -34,16 +34,16 @@ public class Trace
             var request = UnityWebRequest.Get(fileP);
             request.SendWebRequest().completed += lecture =>
             {
-                String data2 = request.downloadHandler.text + str;
+                String contenu = request.downloadHandler.text + ligne;
                 request.Dispose();
-                var ecriture = UnityWebRequest.Put(fileP, data2);
+                var ecriture = UnityWebRequest.Put(fileP, contenu);
                 ecriture.SendWebRequest().completed += fin => ecriture.Dispose();
             };
         }
         else
         {
             // Other platforms append to the copy in StreamingAssets.
-            File.AppendAllText(file, str);
+            File.AppendAllText(file, ligne);
         }
     }
 }
