@@ -53,8 +53,7 @@ public class EventManagerScript : MonoBehaviour {
   }
 
   void identifierSession(){
-     string sessionid = sessionId.text;
-     PlayerPrefs.SetString("sessionId", sessionid);
+     PlayerPrefs.SetString("sessionId", sessionId.text);
   }
 
   public void onUpdateSessionId()
