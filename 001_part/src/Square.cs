@@ -49,7 +49,7 @@ public class Square
     {
         Vector2 center = Center;
         Vector2 closestVertex = Vertices.First();
-        foreach (Vector2 vertex in Enumerable.Skip(Vertices, 1))
+        foreach (Vector2 vertex in Vertices.Skip(1))
         {
             float centerToVertexAngle = MathUtil.SignedAngle(Vector2.right, vertex - center),
                 centerToClosestVertex = MathUtil.SignedAngle(Vector2.right, closestVertex - center);
