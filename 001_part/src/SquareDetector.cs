@@ -101,22 +101,22 @@ public class SquareDetector : MonoBehaviour
                 // hit it.
                 hits.Sort(new RaycastHitDistanceComparer());
 
-                var raycastHit2D = hits.First();
-                TangibleObjectScript to2 = raycastHit2D.transform.gameObject.GetComponent<TangibleObjectScript>();
+                var closestHit = hits.First();
+                TangibleObjectScript hitObject = closestHit.transform.gameObject.GetComponent<TangibleObjectScript>();
 
-                if (to2 != null)
+                if (hitObject != null)
                 {
                     //On enleve l'objet trouvé de la liste des objets qui doivent etre éteint.
                     int i = 0;
                     // Clearing the matched object from to keeps the dimming loop below from
                     // turning it off. Slots already cleared are skipped.
-                    while (i < to.Length && (to[i] == null || !to[i].GetComponent<TangibleObjectScript>().Equals(to2))) { i++; }
+                    while (i < to.Length && (to[i] == null || !to[i].GetComponent<TangibleObjectScript>().Equals(hitObject))) { i++; }
                     if (i < to.Length) to[i] = null;
 
                     //L'objet va se mettre à briller.
-                    to2.DefaultColor = false;
-                    to2.OccupiedCellColor = Color.white;
-                    to2.ApplyUserInteraction(square, raycastHit2D);
+                    hitObject.DefaultColor = false;
+                    hitObject.OccupiedCellColor = Color.white;
+                    hitObject.ApplyUserInteraction(square, closestHit);
                 }
                 else SquareProcessor.reinit = true;//Reinit demande
 
@@ -143,13 +143,13 @@ public class SquareDetector : MonoBehaviour
         if (go == null) return;
         // Indexed by object number, so numbers must stay within 0..9.
         int[] off = new int[10];
-        TangibleObjectScript[] go2 = new TangibleObjectScript[go.Length];
+        TangibleObjectScript[] tangibleObjects = new TangibleObjectScript[go.Length];
         for(int i = 0; i < go.Length; i++)
         {
-            go2[i] = go[i].GetComponent<TangibleObjectScript>();
+            tangibleObjects[i] = go[i].GetComponent<TangibleObjectScript>();
         }
         // A null result ends the pass with no colour changes.
-        var forms = SquareProcessor.GetForme(go2);
+        var forms = SquareProcessor.GetForme(tangibleObjects);
 
 
         if (forms == null) return;
