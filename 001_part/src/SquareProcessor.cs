@@ -371,8 +371,8 @@ public static class SquareProcessor
         }
 
         Vector3 prevPositionSouris = Input.mousePosition; //Position du clic
-        Vector3 vz = new Vector3(prevPositionSouris.x, prevPositionSouris.y, 0);
-        Vector3 positionFinale = Camera.main.ScreenToWorldPoint(vz);
+        Vector3 pointEcran = new Vector3(prevPositionSouris.x, prevPositionSouris.y, 0);
+        Vector3 positionFinale = Camera.main.ScreenToWorldPoint(pointEcran);
         // Assumes a non-empty array and that all objects lie at the depth of element 0. Distance
         // is then measured in the object plane only.
         positionFinale.z = tangibleObjet[0].transform.position.z;
@@ -558,12 +558,12 @@ public static class SquareProcessor
                     prevPosition + Vector3.up * FakeSquareExtent,
                     prevPosition + Vector3.left * FakeSquareExtent,
                     prevPosition + Vector3.down * FakeSquareExtent,
-                }.ToList().ConvertAll((vector3) =>
+                }.ToList().ConvertAll((corner) =>
                 {
-                    return MathUtil.RotateAroundPoint(vector3, prevPosition, rotation); 
-                }).ConvertAll((vector3) =>
+                    return MathUtil.RotateAroundPoint(corner, prevPosition, rotation); 
+                }).ConvertAll((corner) =>
                 {
-                    return new Vector2(vector3.x, vector3.y);
+                    return new Vector2(corner.x, corner.y);
                 });
                 squares.Add(new Square(vertices));
             }
@@ -592,8 +592,7 @@ public static class SquareProcessor
     /// <returns></returns>
     private static TangibleObjectScript getObjectConcernee ()
     {
-        Vector3 prevPositionSouris = prevPosition; //Position du clic
-        Ray ray = Camera.main.ScreenPointToRay(prevPositionSouris);
+        Ray ray = Camera.main.ScreenPointToRay(prevPosition);
         List<RaycastHit2D> hits = Physics2D.RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, _layer).ToList();
         if (hits.Count == 0)
         {
@@ -667,7 +666,7 @@ public static class SquareProcessor
             }
             foreach (Vector2[] potentialVertices in Combinations.Choose(vertices.ToArray(), 4))
             {
-                bool f = true;
+                bool isSquare = true;
                 // When a run yields exactly 4 vertices, the single combination is accepted without
                 // shape checks. More vertices require each 4-subset to pass the side and diagonal
                 // tests below.
@@ -695,11 +694,11 @@ public static class SquareProcessor
                     // equally far, the side from firstVertex to the other neighbour matches the
                     // diagonal-opposite distance, and the first side matches the second-longest
                     // distance from firstVertex.
-                    f = Mathf.Abs(Vector2.Distance(potentialVertices[0], potentialVertices[firstVertex]) - Vector2.Distance(potentialVertices[0], potentialVertices[distanceFromVertices[1]])) <= precision
+                    isSquare = Mathf.Abs(Vector2.Distance(potentialVertices[0], potentialVertices[firstVertex]) - Vector2.Distance(potentialVertices[0], potentialVertices[distanceFromVertices[1]])) <= precision
                         && Mathf.Abs(Vector2.Distance(potentialVertices[firstVertex], potentialVertices[distanceFromVertices[1]]) - Vector2.Distance(potentialVertices[0], potentialVertices[distanceFromVertices[2]])) <= precision
                         && Mathf.Abs(Vector2.Distance(potentialVertices[0], potentialVertices[firstVertex]) - Vector2.Distance(potentialVertices[firstVertex], potentialVertices[legDistances[1]])) <= precision;
                 }
-                if (f)
+                if (isSquare)
                 {
                     squares.Add(new Square(potentialVertices));
                 }
