@@ -95,13 +95,13 @@ public static class SquareProcessor_souris {
 
 	private static List<Forme> detecterRotation() {
 		List<Forme> listeForme = new List<Forme> ();
-		float val = Input.GetAxis("Mouse ScrollWheel");
-		if (val > 0.0f) {
+		float scrollDelta = Input.GetAxis("Mouse ScrollWheel");
+		if (scrollDelta > 0.0f) {
 			// The wheel turns the piece in 45 degree steps; adding 315 is the same as minus 45 but
 			// keeps the value in 0..359 under %.
 			oldObj._objectRotation = (oldObj._objectRotation+45)%360;
 			listeForme.Add (oldObj.Forme);
-		} else if (val < 0.0f) {
+		} else if (scrollDelta < 0.0f) {
 			oldObj._objectRotation = (oldObj._objectRotation+315)%360;
 			listeForme.Add (oldObj.Forme);
 		}
@@ -112,30 +112,30 @@ public static class SquareProcessor_souris {
 		if (oldObj != null) {
 			oldObj.OccupiedCellColor = oldColor;
 		}
-		Vector3 val = Input.mousePosition;
-		Vector3 screenPoint = new Vector3 (val.x, val.y, 0);
-		Vector3 runtimeVal = Camera.main.ScreenToWorldPoint(screenPoint);
+		Vector3 mousePosition = Input.mousePosition;
+		Vector3 screenPoint = new Vector3 (mousePosition.x, mousePosition.y, 0);
+		Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(screenPoint);
 		// The click is moved onto the pieces' plane so that distance uses only x and y; this needs
 		// at least one piece in the array.
-		runtimeVal.z = tangibleObjet [0].transform.position.z;
+		mouseWorldPos.z = tangibleObjet [0].transform.position.z;
 		int i = 0;
 		// The first piece within 1.7 units is picked, not the nearest one.
-		while (i < tangibleObjet.Length && Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) > 1.7f) {
+		while (i < tangibleObjet.Length && Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) > 1.7f) {
 			i++;
 		}
 		if (i >= tangibleObjet.Length) {
 			return null;
 		}
-		if (Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) > 1.7f && reinit) {
+		if (Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) > 1.7f && reinit) {
 			return null;
 		}
 		//si un précédent a été posé dans grille mais un nouveau à sélectionner de la table
 		List<Forme> listeForme = new List<Forme> ();
 		// Below 0.5 units the click selects the piece; between 0.5 and 0.9 the piece's shape is
 		// only reported; farther away the click steps the selected piece.
-		if (Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) < 0.5f) {
+		if (Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) < 0.5f) {
             //déplacement d'un forme
-			prevPosition = val;
+			prevPosition = mousePosition;
 			oldObj = tangibleObjet [i];
 			oldObj.Simul = true;
             oldColor = tangibleObjet[i].OccupiedCellColor;
@@ -146,7 +146,7 @@ public static class SquareProcessor_souris {
             reinit = false;
 			listeForme.Add (tangibleObjet [i].Forme);
 			return listeForme;
-		} else if (Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) < 0.9f) {
+		} else if (Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) < 0.9f) {
 			listeForme.Add (tangibleObjet [i].Forme);
 			return listeForme;
 		} else {
@@ -155,12 +155,12 @@ public static class SquareProcessor_souris {
 			}
 			int size = GridScript.cellSize;
 			//initialisation des deux nouveaux points en fonction de l'ancien
-			TangibleObjectScript temp = oldObj;
+			TangibleObjectScript objetSelectionne = oldObj;
 			Vector3 nvPos1 = new Vector3();
 			Vector3 nvPos2 = new Vector3();
 			// The two candidate cells lie one cellSize ahead of and behind the piece along its
 			// rotation; a rotation that is not a multiple of 45 leaves both at the origin.
-			switch (temp._objectRotation){
+			switch (objetSelectionne._objectRotation){
 			case 0:
 				nvPos1 = new Vector3 (prevPosition.x + size, prevPosition.y, prevPosition.z);
 				nvPos2 = new Vector3 (prevPosition.x - size, prevPosition.y, prevPosition.z);
@@ -197,23 +197,23 @@ public static class SquareProcessor_souris {
 			// z is cleared on both points so that only the on-screen x and y distance decides the
 			// step.
 			nvPos1.z = 0;
-			val.z = 0;
+			mousePosition.z = 0;
 			//Test pour savoir quel point est le plus proche du click.
-			if (Vector3.Distance(val, nvPos1) < size) {
-				List<Sommet> nouvelleListe = temp.Forme.lesSommets;
-				Vector3 test = prevPosition;
+			if (Vector3.Distance(mousePosition, nvPos1) < size) {
+				List<Sommet> nouvelleListe = objetSelectionne.Forme.lesSommets;
+				Vector3 anciennePosition = prevPosition;
 				prevPosition = nvPos1;
 				// The shape's vertices are translated by the same offset as the step, from the old
 				// position to the new one.
-				Forme localForme =new Forme(SommetsUtil.opTranslation(nouvelleListe, new Vecteur(new Sommet(test.x, test.y), new Sommet(prevPosition.x, prevPosition.y))));
-				localForme.numeroObjet = temp.formeOrigine.numeroObjet;
+				Forme localForme =new Forme(SommetsUtil.opTranslation(nouvelleListe, new Vecteur(new Sommet(anciennePosition.x, anciennePosition.y), new Sommet(prevPosition.x, prevPosition.y))));
+				localForme.numeroObjet = objetSelectionne.formeOrigine.numeroObjet;
 				listeForme.Add(localForme);
 			} else {
-				List<Sommet> nouvelleListe = temp.Forme.lesSommets;
-				Vector3 test = prevPosition;
+				List<Sommet> nouvelleListe = objetSelectionne.Forme.lesSommets;
+				Vector3 anciennePosition = prevPosition;
 				prevPosition = nvPos2;
-				Forme localForme =new Forme (SommetsUtil.opTranslation (nouvelleListe, new Vecteur (new Sommet (test.x, test.y), new Sommet (prevPosition.x, prevPosition.y))));
-				localForme.numeroObjet = temp.formeOrigine.numeroObjet;
+				Forme localForme =new Forme (SommetsUtil.opTranslation (nouvelleListe, new Vecteur (new Sommet (anciennePosition.x, anciennePosition.y), new Sommet (prevPosition.x, prevPosition.y))));
+				localForme.numeroObjet = objetSelectionne.formeOrigine.numeroObjet;
 				listeForme.Add(localForme);
 			}
 			return listeForme;
@@ -232,24 +232,24 @@ public static class SquareProcessor_souris {
 			if (oldObj != null) {
 				oldObj.OccupiedCellColor = oldColor;
 			}
-			Vector3 tempRead = Input.mousePosition;
-			Vector3 screenPoint = new Vector3 (tempRead.x, tempRead.y, 0);
-			Vector3 runtimeVal = Camera.main.ScreenToWorldPoint(screenPoint);
-			runtimeVal.z = tangibleObjet [0].transform.position.z;
+			Vector3 mousePosition = Input.mousePosition;
+			Vector3 screenPoint = new Vector3 (mousePosition.x, mousePosition.y, 0);
+			Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(screenPoint);
+			mouseWorldPos.z = tangibleObjet [0].transform.position.z;
 			int i = 0;
-			while (i < tangibleObjet.Length && Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) > 1.7f) {
+			while (i < tangibleObjet.Length && Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) > 1.7f) {
 				i++;
 			}
 			if (i >= tangibleObjet.Length) {
 				return results;
 			}
-			if (Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) > 1.7f && reinit) {
+			if (Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) > 1.7f && reinit) {
 				return results;
 			}
 			//si un précédent a été posé dans grille mais un nouveau à sélectionner de la table
-			if (Vector3.Distance (runtimeVal, tangibleObjet [i].transform.position) < 0.5f) {
+			if (Vector3.Distance (mouseWorldPos, tangibleObjet [i].transform.position) < 0.5f) {
                 //déplacement d'un forme
-				prevPosition = tempRead;
+				prevPosition = mousePosition;
 				oldObj = tangibleObjet [i];
 				oldObj.Simul = true;
                 oldColor = tangibleObjet[i].OccupiedCellColor;
@@ -264,10 +264,10 @@ public static class SquareProcessor_souris {
 			}
 			int size = GridScript.cellSize;
 			//initialisation des deux nouveaux points en fonction de l'ancien
-			TangibleObjectScript temp = oldObj;
+			TangibleObjectScript objetSelectionne = oldObj;
 			Vector3 nvPos1 = new Vector3();
 			Vector3 nvPos2 = new Vector3();
-			switch (temp._objectRotation){
+			switch (objetSelectionne._objectRotation){
 			case 0:
 				nvPos1 = new Vector3 (prevPosition.x + size, prevPosition.y, prevPosition.z);
 				nvPos2 = new Vector3 (prevPosition.x - size, prevPosition.y, prevPosition.z);
@@ -302,9 +302,9 @@ public static class SquareProcessor_souris {
 				break;
 			}
 			nvPos1.z = 0;
-			tempRead.z = 0;
+			mousePosition.z = 0;
 			//Test pour savoir quel point est le plus proche du click.
-			if (Vector3.Distance(tempRead, nvPos1) < size) {
+			if (Vector3.Distance(mousePosition, nvPos1) < size) {
 				prevPosition = nvPos1;
 			} else {
 				prevPosition = nvPos2;
@@ -315,19 +315,19 @@ public static class SquareProcessor_souris {
 				// the centre, so a 45 degree angle gives an axis-aligned square.
 				List<Vector2> squareVertices = (new Vector3[]{
 					prevPosition + Vector3.right * FakeSquareExtent, prevPosition + Vector3.up * FakeSquareExtent, prevPosition + Vector3.left * FakeSquareExtent, prevPosition + Vector3.down * FakeSquareExtent
-				}).ToList().ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation)).ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+				}).ToList().ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation)).ConvertAll(corner => new Vector2(corner.x, corner.y));
 
 				results.Add (new Square (squareVertices)); // give 4 vertices to Square for graph manipulation
 		} else {
             // detecting squares to build a fake square collider to simulate an object, returning a new "Square", therefore changing the overlaps detection.
-            float val = Input.GetAxis("Mouse ScrollWheel");
-			if (oldObj != null && val > 0.0f) {
+            float scrollDelta = Input.GetAxis("Mouse ScrollWheel");
+			if (oldObj != null && scrollDelta > 0.0f) {
 				oldObj._objectRotation = (oldObj._objectRotation + 45) % 360;
 				oldObj.Simul = true;
                 // The square's angle is not wrapped here, so it can grow past 360;
                 // Quaternion.Euler still gives the same orientation.
                 _fakeSquareRotation = _fakeSquareRotation + 45f;
-			} else if (oldObj != null && val < 0.0f) {
+			} else if (oldObj != null && scrollDelta < 0.0f) {
                 oldObj.Simul = true;
                 oldObj._objectRotation = (oldObj._objectRotation + 315) % 360;
                 _fakeSquareRotation = _fakeSquareRotation + 315f;
@@ -338,7 +338,7 @@ public static class SquareProcessor_souris {
 			Quaternion rotation = Quaternion.Euler(0, 0, _fakeSquareRotation);
 			List<Vector2> squareVertices = (new Vector3[]{
 				prevPosition + Vector3.right * FakeSquareExtent, prevPosition + Vector3.up * FakeSquareExtent, prevPosition + Vector3.left * FakeSquareExtent, prevPosition + Vector3.down * FakeSquareExtent
-			}).ToList().ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation)).ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+			}).ToList().ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation)).ConvertAll(corner => new Vector2(corner.x, corner.y));
 			
 			results.Add (new Square (squareVertices)); // give 4 vertices to Square for graph manipulation
         }
@@ -346,26 +346,24 @@ public static class SquareProcessor_souris {
     }
 
 	private static TangibleObjectScript getObjectConcernee() {
-		Vector3 posMouse = prevPosition; 
 		// prevPosition holds screen coordinates, which is what ScreenPointToRay expects.
-		Ray ray = Camera.main.ScreenPointToRay(posMouse);
-		List<RaycastHit2D> his = Physics2D.RaycastAll((Vector2) ray.origin, (Vector2) ray.direction, Mathf.Infinity, _layer).ToList();
-		if (his.Count == 0) {
+		Ray ray = Camera.main.ScreenPointToRay(prevPosition);
+		List<RaycastHit2D> hits = Physics2D.RaycastAll(ray.origin, ray.direction, Mathf.Infinity, _layer).ToList();
+		if (hits.Count == 0) {
 			return null;
 		}
 		// Hits are ordered by the distance from the hit point to each object's centre, not by
 		// distance along the ray.
-		his.Sort(new RaycastHitDistanceComparer());
+		hits.Sort(new RaycastHitDistanceComparer());
 
-		GameObject c = his.First().transform.gameObject;
-		return c.gameObject.GetComponent<TangibleObjectScript>();
+		return hits.First().transform.gameObject.GetComponent<TangibleObjectScript>();
 	}
 
 	internal class RaycastHitDistanceComparer : IComparer<RaycastHit2D> {
 		public int Compare(RaycastHit2D hitA, RaycastHit2D hitB) {
-			float val1 = Vector3.Distance(hitA.point, hitA.transform.position);
-			float val2 = Vector3.Distance(hitB.point, hitB.transform.position);
-			return val1.CompareTo(val2);
+			float distanceA = Vector3.Distance(hitA.point, hitA.transform.position);
+			float distanceB = Vector3.Distance(hitB.point, hitB.transform.position);
+			return distanceA.CompareTo(distanceB);
 		}
 	}
 
@@ -496,8 +494,8 @@ public static class SquareProcessor_souris {
 			// remove the squares using the same items to have as much cardinal directions as possible (we don't need to select the items which are already being used.
 
 			squares.Sort (delegate(Square squareA, Square squareB) {
-				int valSqA = squareA.Vertices.ConvertAll (vertex => vertexOccurrenceCount [vertex]).Sum ();
-				return valSqA.CompareTo (squareB.Vertices.ConvertAll (vertex => vertexOccurrenceCount [vertex]).Sum ());
+				int occurrencesA = squareA.Vertices.ConvertAll (vertex => vertexOccurrenceCount [vertex]).Sum ();
+				return occurrencesA.CompareTo (squareB.Vertices.ConvertAll (vertex => vertexOccurrenceCount [vertex]).Sum ());
 			});
 
 			squares = squares.Take(expectedNumberOfSquares).ToList ();
