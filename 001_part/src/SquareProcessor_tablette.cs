@@ -89,7 +89,7 @@
       /// and returns its shape. The list is empty when nothing turned.
       /// </summary>
       private static List<Forme> detecterRotation() {
-          float minStartingAngle = 90;
+          float minStartingDistance = 90;
           float finishingAngle = 35;
           List<Forme> lesF = new List<Forme>();
           if (Input.touchCount == 2) {
@@ -98,9 +98,8 @@
                   // First touch position
                   startVector = Input.GetTouch(1).position - Input.GetTouch(0).position;
                   // Comparing squared lengths avoids a square root. The two fingers must start
-                  // more than 90 screen units apart before a twist is tracked, despite the
-                  // variable's name.
-                  rotating = startVector.sqrMagnitude > minStartingAngle * minStartingAngle;
+                  // more than 90 screen units apart before a twist is tracked.
+                  rotating = startVector.sqrMagnitude > minStartingDistance * minStartingDistance;
               }
               else {
   
@@ -205,14 +204,14 @@
   
               
 
-              TangibleObjectScript obj = oldObj;
+              TangibleObjectScript objetSelectionne = oldObj;
   
               Vector3 rightPos = new Vector3();
               Vector3 leftPos = new Vector3();
               // The forward cell (rightPos) and back cell (leftPos) lie one cell along the
               // heading. Diagonal headings offset both axes by size, so that step is size·√2 long.
               // A heading outside the eight multiples of 45 leaves both positions at the origin.
-              switch (obj._objectRotation)
+              switch (objetSelectionne._objectRotation)
               {
                   case 0:
                       rightPos = new Vector3(prevPosition.x + size, prevPosition.y, prevPosition.z);
@@ -253,22 +252,22 @@
               // A click within one cell of the forward cell steps forward; any other click steps
               // back.
               if (Vector3.Distance(prevPos, rightPos) < size) {
-                  List<Sommet> lesS = obj.Forme.lesSommets;
-                  Vector3 pp = prevPosition;
+                  List<Sommet> lesS = objetSelectionne.Forme.lesSommets;
+                  Vector3 anciennePosition = prevPosition;
                   prevPosition = rightPos;
                   // The shape's vertices are moved by the same screen-space offset as
                   // prevPosition. The object number is copied from formeOrigine so that the moved
                   // shape keeps its identity.
-                  Forme f = new Forme(SommetsUtil.opTranslation(lesS, new Vecteur(new Sommet(pp.x,  pp.y),new Sommet(prevPosition.x,  prevPosition.y))));
-                  f.numeroObjet = obj.formeOrigine.numeroObjet;
+                  Forme f = new Forme(SommetsUtil.opTranslation(lesS, new Vecteur(new Sommet(anciennePosition.x,  anciennePosition.y),new Sommet(prevPosition.x,  prevPosition.y))));
+                  f.numeroObjet = objetSelectionne.formeOrigine.numeroObjet;
                   lesF.Add(f);
               }
               else {
-                  List<Sommet> lesS = obj.Forme.lesSommets;
-                  Vector3 pp = prevPosition;
+                  List<Sommet> lesS = objetSelectionne.Forme.lesSommets;
+                  Vector3 anciennePosition = prevPosition;
                   prevPosition = leftPos;
-                  Forme f = new Forme(SommetsUtil.opTranslation(lesS, new Vecteur(new Sommet(pp.x,  pp.y),new Sommet(prevPosition.x,  prevPosition.y))));
-                  f.numeroObjet = obj.formeOrigine.numeroObjet;
+                  Forme f = new Forme(SommetsUtil.opTranslation(lesS, new Vecteur(new Sommet(anciennePosition.x,  anciennePosition.y),new Sommet(prevPosition.x,  prevPosition.y))));
+                  f.numeroObjet = objetSelectionne.formeOrigine.numeroObjet;
                   lesF.Add(f);
               }
               
@@ -340,11 +339,11 @@
   
                   float size = GridScript.cellSize;
   
-                  TangibleObjectScript obj = oldObj;
+                  TangibleObjectScript objetSelectionne = oldObj;
   
                   Vector3 rightPos = new Vector3();
                   Vector3 leftPos = new Vector3();
-                  switch (obj._objectRotation)
+                  switch (objetSelectionne._objectRotation)
                   {
                       case 0:
                           rightPos = new Vector3(prevPosition.x + size, prevPosition.y, prevPosition.z);
@@ -397,7 +396,7 @@
                       prevPosition + Vector3.up * FakeSquareExtent,
                       prevPosition + Vector3.left * FakeSquareExtent,
                       prevPosition + Vector3.down * FakeSquareExtent,
-                  }.ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation)).ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+                  }.ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation)).ConvertAll(corner => new Vector2(corner.x, corner.y));
                   squares.Add(new Square(vertices));
               }
   
@@ -458,7 +457,7 @@
                               prevPosition + Vector3.up * FakeSquareExtent,
                               prevPosition + Vector3.left * FakeSquareExtent,
                               prevPosition + Vector3.down * FakeSquareExtent,
-                          }.ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation)).ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+                          }.ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation)).ConvertAll(corner => new Vector2(corner.x, corner.y));
                           squares.Add(new Square(vertices));
                       }
                   }
@@ -487,8 +486,7 @@
       /// ScreenPointToRay.
       /// </summary>
       private static TangibleObjectScript getObjectConcernee() {
-          var pos = prevPosition;
-          var ray = Camera.main.ScreenPointToRay(pos);
+          var ray = Camera.main.ScreenPointToRay(prevPosition);
   
           List<RaycastHit2D> hits = Physics2D.RaycastAll(ray.origin, ray.direction, Mathf.Infinity, _layer).ToList();
   
@@ -496,8 +494,7 @@
               return null;
           }
           hits.Sort(new RaycastHitDistanceComparer());
-          RaycastHit2D hitResult = hits.First();
-          return hitResult.transform.gameObject.GetComponent<TangibleObjectScript>();
+          return hits.First().transform.gameObject.GetComponent<TangibleObjectScript>();
       }
   
       /// <summary>
@@ -584,11 +581,11 @@
               edgesDone += edgesGroupSize;
           }
           Dictionary<Vector2, int> vertexOccurrenceCount = new Dictionary<Vector2, int>();
-          foreach (var square in squares.SelectMany(square => square.Vertices)) {
-              if (!vertexOccurrenceCount.ContainsKey(square)) {
-                  vertexOccurrenceCount.Add(square, 0);
+          foreach (var vertex in squares.SelectMany(square => square.Vertices)) {
+              if (!vertexOccurrenceCount.ContainsKey(vertex)) {
+                  vertexOccurrenceCount.Add(vertex, 0);
               }
-              vertexOccurrenceCount[square]++;
+              vertexOccurrenceCount[vertex]++;
           }
           // Each physical piece has four distinct touches. For example, 8 distinct vertices means
           // 2 pieces.
