@@ -170,7 +170,7 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
     private static List<Forme> detecterRotation()
     {
         float MIN_DISTANCE_BEFORE_CHECKING_ANGLE = 90.0f;
-        float PREVIEW_MODE_DOT_THRESHOLD = 35f;
+        float MIN_ROTATION_ANGLE = 35f;
 
         var formes = new List<Forme>();
 
@@ -188,13 +188,13 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
             {
                 var currentVector = Input.GetTouch(1).position - Input.GetTouch(0).position;
 
-                var dot = Vector2.Angle(startVector, currentVector);
+                var angle = Vector2.Angle(startVector, currentVector);
                 Vector3 cross = Vector3.Cross(startVector, currentVector);
 
                 // Vector2.Angle is unsigned, so the z sign of the cross product supplies the
                 // direction. Each gesture that passes 35° turns the object by exactly one 45° step
                 // and then restarts tracking.
-                if (dot > PREVIEW_MODE_DOT_THRESHOLD)
+                if (angle > MIN_ROTATION_ANGLE)
                 {
                     if (cross.z > 0)
                     {
@@ -234,9 +234,9 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
             oldObj.OccupiedCellColor = oldColor;
         }
 
-        Vector3 tmp = Input.mousePosition;
-        Vector3 test = new Vector3(tmp.x, tmp.y, 0);
-        Vector3 v_mousePos = Camera.main.ScreenToWorldPoint(test);
+        Vector3 mousePosition = Input.mousePosition;
+        Vector3 screenPoint = new Vector3(mousePosition.x, mousePosition.y, 0);
+        Vector3 v_mousePos = Camera.main.ScreenToWorldPoint(screenPoint);
         v_mousePos.z = tangibleObjet[0].transform.position.z;
 
         int i = 0;
@@ -262,7 +262,7 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
         // its shape. Anything farther away moves the current selection by one cell.
         if (Vector3.Distance(v_mousePos, tangibleObjet[i].transform.position) < .5f)
         {
-            prevPosition = tmp;
+            prevPosition = mousePosition;
             oldObj = tangibleObjet[i];
             oldObj.Simul = true;
             oldColor = tangibleObjet[i].OccupiedCellColor;
@@ -286,13 +286,13 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
             return null;
         int taille_grille = GridScript.cellSize;
 
-        TangibleObjectScript temp = oldObj;
+        TangibleObjectScript objetSelectionne = oldObj;
         Vector3 v1 = new Vector3();
         Vector3 v2 = new Vector3();
         // The two candidate positions are one cell forward and one cell backward along the
         // object's orientation. A rotation that is not a multiple of 45 in the range 0–315 leaves
         // both at the origin.
-        switch (temp._objectRotation)
+        switch (objetSelectionne._objectRotation)
         {
             case 0:
                 v1 = new Vector3(prevPosition.x + taille_grille, prevPosition.y, prevPosition.z);
@@ -327,16 +327,16 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                 v2 = new Vector3(prevPosition.x - taille_grille, prevPosition.y + taille_grille, prevPosition.z);
                 break;
         }
-        // Only v1 and tmp are flattened to z = 0 before the distance test. v2 keeps
+        // Only v1 and mousePosition are flattened to z = 0 before the distance test. v2 keeps
         // prevPosition.z.
         v1.z = 0;
-        tmp.z = 0;
+        mousePosition.z = 0;
 
-        List<Sommet> sommets = temp.Forme.lesSommets;
+        List<Sommet> sommets = objetSelectionne.Forme.lesSommets;
         Vector3 anciennePosition = prevPosition;
         // The click moves the piece to v1 only when it lands within one cell of v1. Otherwise the
         // piece goes to v2.
-        if (Vector3.Distance(tmp, v1) < taille_grille)
+        if (Vector3.Distance(mousePosition, v1) < taille_grille)
         {
             prevPosition = v1;
         }
@@ -349,7 +349,7 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
         // follows the piece one cell at a time.
         var translation = new Vecteur(new Sommet(anciennePosition.x, anciennePosition.y), new Sommet(prevPosition.x, prevPosition.y));
         Forme deplacee = new Forme(SommetsUtil.opTranslation(sommets, translation));
-        deplacee.numeroObjet = temp.formeOrigine.numeroObjet;
+        deplacee.numeroObjet = objetSelectionne.formeOrigine.numeroObjet;
         formes.Add(deplacee);
 
         return formes;
@@ -373,11 +373,11 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
 
             #region CALCUL OBJET APROCHE
 
-            Vector3 tmp = Input.mousePosition;
+            Vector3 mousePosition = Input.mousePosition;
 
 
-            Vector3 test = new Vector3(tmp.x, tmp.y, 0);
-            Vector3 v_mousePos = Camera.main.ScreenToWorldPoint(test);
+            Vector3 screenPoint = new Vector3(mousePosition.x, mousePosition.y, 0);
+            Vector3 v_mousePos = Camera.main.ScreenToWorldPoint(screenPoint);
             v_mousePos.z = tangibleObjet[0].transform.position.z;
             #endregion
 
@@ -407,7 +407,7 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
             // In this path the selection radius is 0.9, and selecting an object returns no square.
             if (Vector3.Distance(v_mousePos, tangibleObjet[i].transform.position) < .9f)
             {
-                prevPosition = tmp;
+                prevPosition = mousePosition;
                 oldObj = tangibleObjet[i];
                 oldObj.Simul = true;
                 oldColor = tangibleObjet[i].OccupiedCellColor;
@@ -424,10 +424,10 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                 return squares;
             int taille_grille = GridScript.cellSize;
 
-            TangibleObjectScript temp = oldObj;
+            TangibleObjectScript objetSelectionne = oldObj;
             Vector3 v1 = new Vector3();
             Vector3 v2 = new Vector3();
-            switch (temp._objectRotation)
+            switch (objetSelectionne._objectRotation)
             {
                 // Horizontal
                 case 0:
@@ -471,8 +471,8 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                     break;
             }
             v1.z = 0;
-            tmp.z = 0;
-            if (Vector3.Distance(tmp, v1) < taille_grille)
+            mousePosition.z = 0;
+            if (Vector3.Distance(mousePosition, v1) < taille_grille)
             {
                 prevPosition = v1;
             }
@@ -493,8 +493,8 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                 prevPosition + Vector3.left * FakeSquareExtent,
                 prevPosition + Vector3.down * FakeSquareExtent
             }
-            .ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation))
-            .ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+            .ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation))
+            .ConvertAll(corner => new Vector2(corner.x, corner.y));
             squares.Add(new Square(vertices));
         }
 
@@ -509,7 +509,7 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
         {
 
             float MIN_DISTANCE_BEFORE_CHECKING_ANGLE = 90.0f;
-            float PREVIEW_MODE_DOT_THRESHOLD = 35f;
+            float MIN_ROTATION_ANGLE = 35f;
 
             if (Input.touchCount == 2)
             {
@@ -522,10 +522,10 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                 {
                     var currentVector = Input.GetTouch(1).position - Input.GetTouch(0).position;
 
-                    var dot = Vector2.Angle(startVector, currentVector);
+                    var angle = Vector2.Angle(startVector, currentVector);
                     Vector3 cross = Vector3.Cross(startVector, currentVector);
 
-                    if (dot > PREVIEW_MODE_DOT_THRESHOLD)
+                    if (angle > MIN_ROTATION_ANGLE)
                     {
                         if (cross.z > 0)
                         {
@@ -558,8 +558,8 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
                             prevPosition + Vector3.left * FakeSquareExtent,
                             prevPosition + Vector3.down * FakeSquareExtent
                         }
-                        .ConvertAll(vector3 => MathUtil.RotateAroundPoint(vector3, prevPosition, rotation))
-                        .ConvertAll(vector3 => new Vector2(vector3.x, vector3.y));
+                        .ConvertAll(corner => MathUtil.RotateAroundPoint(corner, prevPosition, rotation))
+                        .ConvertAll(corner => new Vector2(corner.x, corner.y));
                         squares.Add(new Square(vertices));
                     }
 
@@ -582,9 +582,8 @@ public class SquareProcessor_tangibleObject : MonoBehaviour
     /// <returns>L'TangibleObjectScript que touche l'utilisateur, ou null si aucun.</returns>
     private static TangibleObjectScript getObjectConcernee()
     {
-        Vector3 tmp = prevPosition;
         // prevPosition is used as a screen point here, so it has to hold screen coordinates.
-        var ray = Camera.main.ScreenPointToRay(tmp);
+        var ray = Camera.main.ScreenPointToRay(prevPosition);
 
         var hits = Physics2D.RaycastAll(ray.origin, ray.direction, float.PositiveInfinity, _layer).ToList();
         if (hits.Count == 0)
