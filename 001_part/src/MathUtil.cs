@@ -17,11 +17,12 @@ public static partial class MathUtil
 
 	public static float SignedDeltaAngle(float angleA, float angleB) {
 		// Wraps the difference into [-180, 180]. For example, from 350 to 10 gives 20.
-		float num = angleB - angleA;
-		while (num < -180.0)
-			num += 360.0f;
-		for (; num > 180.0; num -= 360.0f) { }
-		return num;
+		float delta = angleB - angleA;
+		while (delta < -180f)
+			delta += 360.0f;
+		while (delta > 180f)
+			delta -= 360.0f;
+		return delta;
 	}
 
     public static bool Approximately(Vector3 a, Vector3 b) {
