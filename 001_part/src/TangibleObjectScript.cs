@@ -84,20 +84,19 @@ public class TangibleObjectScript : MonoBehaviour
             OccupiedCellColor = InitialColor;
         }
         
-        var occupiedCell = _occupiedCell.GetComponent<SpriteRenderer>();
+        var occupiedCellRenderer = _occupiedCell.GetComponent<SpriteRenderer>();
 
         // Once more than 0.3 s has passed since the last move, the cell fades toward half alpha
         // over the next second. For example, 0.8 s gives a lerp factor of 0.5.
         if (InteractionDelay > MaxInteractionDelay)
         {
-            var color = Color.Lerp(OccupiedCellColor, _occupiedCellTransparentColor, Mathf.Clamp01(InteractionDelay - MaxInteractionDelay));
-            occupiedCell.color = color;
+            occupiedCellRenderer.color = Color.Lerp(OccupiedCellColor, _occupiedCellTransparentColor, Mathf.Clamp01(InteractionDelay - MaxInteractionDelay));
             return;
         }
 
         // Within MaxInteractionDelay of the last move, the cell shows the opaque colour.
-        if (occupiedCell.color == OccupiedCellColor) return;
-        occupiedCell.color = OccupiedCellColor;
+        if (occupiedCellRenderer.color == OccupiedCellColor) return;
+        occupiedCellRenderer.color = OccupiedCellColor;
     }
     
     private Color _occupiedCellTransparentColor;
@@ -192,9 +191,9 @@ public class TangibleObjectScript : MonoBehaviour
         
         foreach (Sommet s in sommets)
         {
-            Vector3 p = new Vector3((float)s.x + posEcran.x, (float)s.y + posEcran.y, 0);
-            Vector3 p2 = Camera.main.ScreenToWorldPoint(p);
-            sommetsUnity.Add(new Sommet(p2.x, p2.y));
+            Vector3 pointEcran = new Vector3((float)s.x + posEcran.x, (float)s.y + posEcran.y, 0);
+            Vector3 pointMonde = Camera.main.ScreenToWorldPoint(pointEcran);
+            sommetsUnity.Add(new Sommet(pointMonde.x, pointMonde.y));
         }
 
         return sommetsUnity;
@@ -333,7 +332,7 @@ public class TangibleObjectScript : MonoBehaviour
                 }
 
             }
-            int _objectRotationOrigine = _objectRotation;
+            int rotationOrigine = _objectRotation;
             if (rotation >= 45.0f)
             {
                 _objectRotation = (_objectRotation + 45) % 360;
@@ -348,7 +347,7 @@ public class TangibleObjectScript : MonoBehaviour
             // it, and ApplyMovement only turns the arrow.
             if(Simul)
             {
-                _objectRotation =_objectRotationOrigine;
+                _objectRotation =rotationOrigine;
             }
         }
         if(OccupiedCellColor == InitialColor)
@@ -576,15 +575,15 @@ public class TangibleObjectScript : MonoBehaviour
     /// </summary>
     public static GameObject RaycastCell(Vector3 position)
     {
-        Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z));
-        Ray ray = Camera.main.ScreenPointToRay(p);
+        Vector3 screenPoint = Camera.main.WorldToScreenPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z));
+        Ray ray = Camera.main.ScreenPointToRay(screenPoint);
 
         var layerMask = LayerMask.GetMask("GridLayer");
         
-        var hits = Physics2D.Raycast(ray.origin, ray.direction, Mathf.Infinity, layerMask);
-        if (hits.transform == null || hits.transform.tag != "Cell") return null;
+        var hit = Physics2D.Raycast(ray.origin, ray.direction, Mathf.Infinity, layerMask);
+        if (hit.transform == null || hit.transform.tag != "Cell") return null;
 
-        return hits.transform.gameObject;
+        return hit.transform.gameObject;
     }
 
     public static TangibleObjectScript FindTangibleObject(int objectNumber)
