@@ -76,7 +76,7 @@ public class GridScript : MonoBehaviour
             cellSize = Screen.height / Lines;
         }
 
-        GameObject gz = GameObject.FindGameObjectWithTag("GridOrigin");
+        GameObject gridOrigin = GameObject.FindGameObjectWithTag("GridOrigin");
 
         // DestroyImmediate is used so the old cells and objects are gone before the new ones are
         // tagged and searched for.
@@ -84,8 +84,8 @@ public class GridScript : MonoBehaviour
         DestroyAll("TangibleObject");
 
         // place the grid in the correct position
-        gz.transform.position = new Vector3(0.0f, -3f, 0f);
-        gz.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        gridOrigin.transform.position = new Vector3(0.0f, -3f, 0f);
+        gridOrigin.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
         // destroy the grid first
         if (_cellMatrix != null)
@@ -219,11 +219,11 @@ public class GridScript : MonoBehaviour
         // WIDTH & HEIGHT determination
         Vector3 cameraOrigin = Camera.main.ViewportToWorldPoint(Vector3.zero);
         // Distance in unit
-        float aWidth = Vector3.Distance(cameraOrigin, Camera.main.ViewportToWorldPoint(Vector3.right * 0.62f));
-        float aHeight = Vector3.Distance(cameraOrigin, Camera.main.ViewportToWorldPoint(Vector3.up * 0.92f)) - topBandHeight;
+        float availableWidth = Vector3.Distance(cameraOrigin, Camera.main.ViewportToWorldPoint(Vector3.right * 0.62f));
+        float availableHeight = Vector3.Distance(cameraOrigin, Camera.main.ViewportToWorldPoint(Vector3.up * 0.92f)) - topBandHeight;
 
-        float borderX = aWidth / gameObject.Width();
-        float borderY = aHeight / gameObject.Height();
+        float borderX = availableWidth / gameObject.Width();
+        float borderY = availableHeight / gameObject.Height();
         // The smaller ratio keeps the whole grid inside both the 62% width and 92% height area
         // minus the top band.
         float borderFactor = Mathf.Min(borderX, borderY);
@@ -252,12 +252,12 @@ public class GridScript : MonoBehaviour
 
     private void DestroyAll(string tag)
     {
-        GameObject[] tgbObjects = GameObject.FindGameObjectsWithTag(tag);
-        if (tgbObjects.Count() > 0)
+        GameObject[] taggedObjects = GameObject.FindGameObjectsWithTag(tag);
+        if (taggedObjects.Count() > 0)
         {
-            for (int i = 0; i < tgbObjects.Count(); i++)
+            for (int i = 0; i < taggedObjects.Count(); i++)
             {
-                DestroyImmediate(tgbObjects[i]);
+                DestroyImmediate(taggedObjects[i]);
             }
         }
     }
