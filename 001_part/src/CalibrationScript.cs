@@ -135,14 +135,13 @@ public class CalibrationScript : MonoBehaviour
       {
         // Four touches give six pairwise distances: four sides and two diagonals.
         List<float> distances = Combinations.Choose(Input.touches, 2)
-                                            .ConvertAll(touch =>
+                                            .ConvertAll(touchPair =>
                                             {
-                                              Vector3 touch1 = new Vector3(touch[0].position.x,
-                                                                           touch[0].position.y);
-                                              Vector3 touch2 = new Vector3(touch[1].position.x,
-                                                                           touch[1].position.y);
-                                              float distance = Vector3.Distance(touch1, touch2);
-                                              return distance;
+                                              Vector3 touch1 = new Vector3(touchPair[0].position.x,
+                                                                           touchPair[0].position.y);
+                                              Vector3 touch2 = new Vector3(touchPair[1].position.x,
+                                                                           touchPair[1].position.y);
+                                              return Vector3.Distance(touch1, touch2);
                                             });
         distances.Sort();
         // After sorting, the last two are the diagonals and are dropped, keeping only side
@@ -245,12 +244,12 @@ public class CalibrationScript : MonoBehaviour
       Ray cameraRay = Camera.main.ScreenPointToRay(new Vector3(touch.position.x,
                                                                touch.position.y,
                                                                Camera.main.transform.position.z));
-      List<GameObject> raycastHit2DList = Physics2D.RaycastAll(cameraRay.origin,
+      List<GameObject> hitObjects = Physics2D.RaycastAll(cameraRay.origin,
                                                           cameraRay.direction,
                                                           Mathf.Infinity)
                                         .ToList()
                                         .ConvertAll(raycastHit => raycastHit.transform.gameObject);
-      if (!raycastHit2DList.Contains(ScanCorner))
+      if (!hitObjects.Contains(ScanCorner))
       {
         return false;
       }
