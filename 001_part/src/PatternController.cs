@@ -35,28 +35,27 @@ public class PatternController : MonoBehaviour
         }
         for (var i = 0; i < VPatternDetector.DetectPatterns(); i++)
         {
-            var p = VPatternDetector.GetDetectedPattern(i);
-            var direction = p.direction;
+            var pattern = VPatternDetector.GetDetectedPattern(i);
 
             // Each pattern overwrites angleObject and positions, so only the last detected pattern
             // is kept.
-            SetAngleArranged(AngleSigned(direction));
+            SetAngleArranged(AngleSigned(pattern.direction));
 
-            positions = CheckCoordinates(p.position / guiScale, tangibleObjectScripts, (int)p.userData);
+            positions = CheckCoordinates(pattern.position / guiScale, tangibleObjectScripts, (int)pattern.userData);
         }
         return positions;
     }
 
-    private float AngleSigned(Vector2 actualAngle)
+    private float AngleSigned(Vector2 direction)
     {
-        var tmpVector2 = new Vector2(0, 1.0f);
+        var up = new Vector2(0, 1.0f);
 
-        actualAngle.Normalize();
-        tmpVector2.Normalize();
+        direction.Normalize();
+        up.Normalize();
 
         // Signed angle from the up vector (0, 1) via atan2(cross, dot). For example, direction (1,
         // 0) gives +90 and (-1, 0) gives -90.
-        var angleInRadians = Mathf.Atan2(actualAngle.x * tmpVector2.y - actualAngle.y * tmpVector2.x, Vector2.Dot(actualAngle, tmpVector2));
+        var angleInRadians = Mathf.Atan2(direction.x * up.y - direction.y * up.x, Vector2.Dot(direction, up));
         if (Mathf.Abs(angleInRadians) < Mathf.Epsilon)
         {
             return 0f;
@@ -88,7 +87,7 @@ public class PatternController : MonoBehaviour
         {
             angleObject = 180;
         }
-        else if (angle > -157.5 && angle <= -112.5f)
+        else if (angle > -157.5f && angle <= -112.5f)
         {
             angleObject = 135;
         }
