@@ -27,8 +27,7 @@ public class VisualDebug
         line.SetVertexCount(2);
         line.SetWidth(thickness, thickness);
 
-        var positions = new[] { start, end };
-        line.SetPositions(positions);
+        line.SetPositions(new[] { start, end });
 
         var lineMaterial = new Material(Shader.Find("Sprites/Default")) { color = lineColor };
         line.material = lineMaterial;
@@ -122,14 +121,14 @@ public class VisualDebug
 
         Vector3 up = new Vector3(0, halfSize);
         Vector3 right = new Vector3(halfSize, 0);
-        Quaternion cross = Quaternion.Euler(0, 0, rotation);
+        Quaternion crossRotation = Quaternion.Euler(0, 0, rotation);
 
         // Each arm goes from the centre outward and is rotated around the centre by the given
         // angle.
-        DrawLine(center, MathUtil.RotateAroundPoint(center + up, center, cross), crossColor, crossThickness);
-        DrawLine(center, MathUtil.RotateAroundPoint(center - up, center, cross), crossColor, crossThickness);
-        DrawLine(center, MathUtil.RotateAroundPoint(center + right, center, cross), crossColor, crossThickness);
-        DrawLine(center, MathUtil.RotateAroundPoint(center - right, center, cross), crossColor, crossThickness);
+        DrawLine(center, MathUtil.RotateAroundPoint(center + up, center, crossRotation), crossColor, crossThickness);
+        DrawLine(center, MathUtil.RotateAroundPoint(center - up, center, crossRotation), crossColor, crossThickness);
+        DrawLine(center, MathUtil.RotateAroundPoint(center + right, center, crossRotation), crossColor, crossThickness);
+        DrawLine(center, MathUtil.RotateAroundPoint(center - right, center, crossRotation), crossColor, crossThickness);
     }
     
     private static GameObject _pathConnectorPrefab; // Prefab Path connector instanciable
