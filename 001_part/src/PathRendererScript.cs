@@ -59,11 +59,11 @@ public class PathRendererScript : MonoBehaviour
         // previous connector is recolored to match the segment.
         if (_wasPreviousPositionChanged)
         {
-            var lineContainer = CreateOrGetLineRenderer(_previousPosition, position);
-            lineContainer.startColor = LineColor;
-            lineContainer.endColor = LineColor;
-            lineContainer.startWidth = _lineWidth;
-            lineContainer.endWidth = _lineWidth;
+            var lineRenderer = CreateOrGetLineRenderer(_previousPosition, position);
+            lineRenderer.startColor = LineColor;
+            lineRenderer.endColor = LineColor;
+            lineRenderer.startWidth = _lineWidth;
+            lineRenderer.endWidth = _lineWidth;
             var previousConnector = CreateOrGetPathConnector(_previousPosition + positionOffset);
             previousConnector.transform.localScale = scale;
             previousConnector.GetComponent<SpriteRenderer>().color = LineColor;
