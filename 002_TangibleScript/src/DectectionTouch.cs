@@ -398,11 +398,11 @@ public class DectectionTouch : MonoBehaviour
         if (this.nbReleve == 0)
         {
             // Kept to tell afterwards whether initReleve moved back a spot because of the drift.
-            int num = this.numeroCapture;
+            int numeroAvant = this.numeroCapture;
             //--- réinitialiser pour le prochain relevé
             this.initReleve();
 
-            if (!this.releveSuivant(num == this.numeroCapture))
+            if (!this.releveSuivant(numeroAvant == this.numeroCapture))
             {
                 //--- tout les 7 relevés sont OK
                 if (this.forme != null)
@@ -466,12 +466,12 @@ public class DectectionTouch : MonoBehaviour
 
         for (int f = 0; f < trouves.Count; f++)
         {
-            List<Vecteur> forme = trouves[f].lesVecteurs;
+            List<Vecteur> vecteurs = trouves[f].lesVecteurs;
 
             // affichage des vecteurs 
-            for (int i = 0; i < forme.Count; i++)
+            for (int i = 0; i < vecteurs.Count; i++)
             {
-                Vecteur v = forme[i];
+                Vecteur v = vecteurs[i];
                 int taille = (int)v.taille;
                 Vecteur normale = v.getNormalise();
                 double x = v.debut.x;
@@ -818,9 +818,9 @@ public class DectectionTouch : MonoBehaviour
     */
     public void testLecture()
     {
-        int num = 1;
+        int numero = 1;
         // Reads from the forme subfolder, where ecrire writes.
-        var chemin = Path.Combine(Application.streamingAssetsPath, "forme", "forme_"+num+".json");
+        var chemin = Path.Combine(Application.streamingAssetsPath, "forme", "forme_"+numero+".json");
         JSONObjectLibrary.JSONObject jsonObj;
         string jsonString = File.ReadAllText(chemin);
         jsonObj = new JSONObjectLibrary.JSONObject(jsonString, -2, false, false);
