@@ -88,13 +88,13 @@ public class DetectionTracking : MonoBehaviour
     /*
     * afficher les sommets non reconnus
     */
-    void afficherInconnue(List<Sommet> sommets, int num)
+    void afficherInconnue(List<Sommet> sommets, int indiceEtiquette)
     {
         // All unknown points are grouped under one label at their common centre, whether or not
         // they come from one piece.
         Sommet centre = SommetsUtil.getCentre(sommets);
         string libelle = "inc " + sommets.Count + "pts";
-        switch (num)
+        switch (indiceEtiquette)
         {
             case 0:
                 this.label1.transform.position = new Vector3((float)centre.x, (float)centre.y, 0);
