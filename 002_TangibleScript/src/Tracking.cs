@@ -56,8 +56,7 @@ public class Tracking
 
     private void ajouterFormeModele(string nomFichier, string resolution)
     {
-        string laVecteurs = File.ReadAllText(nomFichier);
-        JSONObject fichier = new JSONObject(laVecteurs, -2, false, false);
+        JSONObject fichier = new JSONObject(File.ReadAllText(nomFichier), -2, false, false);
 
         string leResolution = fichier.GetField("resolution").str;
         // Files whose "resolution" field differs from resEcran are skipped. If no file matches,
