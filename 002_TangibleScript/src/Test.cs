@@ -31,7 +31,7 @@ public class Test : MonoBehaviour {
 	/// </summary>
 	public void TestRepetition() {
 		Forme modele = creerForme ();
-		List<Sommet> s = new List<Sommet> ();
+		List<Sommet> nuage = new List<Sommet> ();
 		for (int i = 0; i < 3; i++) {
 			double angle = UnityEngine.Random.Range (0, 360);
 			int x = UnityEngine.Random.Range (-1, 300);
@@ -40,7 +40,7 @@ public class Test : MonoBehaviour {
 			foreach (Sommet som in SommetsUtil.opTranslation (
 				SommetsUtil.opRotation (getSommets(), angle),
 				new Vecteur (new Sommet (0, 0), origin))) {
-				s.Add (som);
+				nuage.Add (som);
 			}
 		}
 
@@ -48,18 +48,18 @@ public class Test : MonoBehaviour {
 			int x = UnityEngine.Random.Range (-1, 300);
 			int y = UnityEngine.Random.Range (-1, 300);
 			Sommet som = new Sommet (x,y);
-			s.Add (som);
+			nuage.Add (som);
 		}
 
 		Reconnaissance r = new Reconnaissance ();
 		r.modele = modele;
-		DateTime t1 = DateTime.Now;
+		DateTime debut = DateTime.Now;
 		for (int i = 0; i < 1000; i++) {
-			r.nuage = s; 
+			r.nuage = nuage; 
 			List<Forme> formes = r.detecter ();
 			Debug.Log ("Nb de forme trouve = "+formes.Count);
 		}
-		TimeSpan temps = DateTime.Now - t1;
+		TimeSpan temps = DateTime.Now - debut;
 
 
 		Debug.Log ("temps execution = "+temps);
@@ -83,8 +83,7 @@ public class Test : MonoBehaviour {
 	}
 
 	private Forme creerForme() {
-		Forme forme = new Forme (getSommets());
-		return forme;
+		return new Forme (getSommets());
 	}
 
 	/// <summary>
