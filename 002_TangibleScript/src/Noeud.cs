@@ -24,14 +24,14 @@ public class Noeud
 	/// Ancestor vertices, nearest first and root last. The root gives an empty list.
 	/// </summary>
 	public List<Sommet> parente () {
-		List<Sommet> stessvrai = new List<Sommet> ();
+		List<Sommet> ancetres = new List<Sommet> ();
 		if (pere != null) {
-			stessvrai.Add (pere.debut);
-			foreach (Sommet csv in pere.parente ()) {
-				stessvrai.Add (csv);
+			ancetres.Add (pere.debut);
+			foreach (Sommet ancetre in pere.parente ()) {
+				ancetres.Add (ancetre);
 			}
 		}
-		return stessvrai;
+		return ancetres;
 	}
 
 	/// <summary>
@@ -76,15 +76,13 @@ public class Noeud
 		if (pere == null) {
 			List<Sommet> sommets = debut.atteindAPartir (gv, debut);
 			for (int i = 0; i < sommets.Count; i++) {
-				Noeud inutilise = new Noeud (this, sommets [i]);
-				ajouterFils (inutilise);
+				ajouterFils (new Noeud (this, sommets [i]));
 			} 
 		} else {
-			List<Sommet> sommets2 = debut.atteindAPartir (gv, pere.debut);
+			List<Sommet> sommets = debut.atteindAPartir (gv, pere.debut);
 
-			for (int i = 0; i < sommets2.Count; i++) {
-				Noeud inutilise = new Noeud (this, sommets2 [i]);
-				ajouterFils (inutilise);
+			for (int i = 0; i < sommets.Count; i++) {
+				ajouterFils (new Noeud (this, sommets [i]));
 			} 
 		}
 			
