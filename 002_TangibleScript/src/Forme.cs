@@ -76,10 +76,10 @@ public class Forme : System.IComparable {
 		int i = 0;
 		int nbEgal = 0;
 		while (i < vecteurs.Count && nbEgal < 2) {
-			double val1 = Math.Abs ( vecteurs [i].taille - taille1);
-			double val2 = Math.Abs ( vecteurs [i].taille - taille2);
+			double ecart1 = Math.Abs ( vecteurs [i].taille - taille1);
+			double ecart2 = Math.Abs ( vecteurs [i].taille - taille2);
 
-			if ( val1 <= precision || val2 <= precision) {
+			if ( ecart1 <= precision || ecart2 <= precision) {
 				nbEgal++;
 			}
 			i++;
@@ -148,12 +148,12 @@ public class Forme : System.IComparable {
 		}
 
 
-		double differenceMax = lesVecteurs[0].taille - referentiel.lesVecteurs[0].taille;
-		if (differenceMax < 0) {
-			differenceMax = -differenceMax;
+		double differenceTaille = lesVecteurs[0].taille - referentiel.lesVecteurs[0].taille;
+		if (differenceTaille < 0) {
+			differenceTaille = -differenceTaille;
 		}
 
-		if (differenceMax < referentiel.precision) {
+		if (differenceTaille < referentiel.precision) {
 
 
 
@@ -225,16 +225,16 @@ public class Forme : System.IComparable {
 	private bool opRotation(Forme referentiel) {
 		//cacul de l'angle de difference pour le premier vecteur
 		Vecteur sref = referentiel.lesVecteurs[0];
-		Vecteur sMax = lesVecteurs[0];
-		double differenceAngle = Math.Atan2 (sMax.getY (), sMax.getX ()) - Math.Atan2 (sref.getY (), sref.getX ());
+		Vecteur sPremier = lesVecteurs[0];
+		double differenceAngle = Math.Atan2 (sPremier.getY (), sPremier.getX ()) - Math.Atan2 (sref.getY (), sref.getX ());
 		double angle = (MathUtil.RadianToDegree (differenceAngle) + 360) % 360;
 
 		bool pasAssezRotationne = true;
 		for (int i = 1; i < lesVecteurs.Count; i++) {
 			//verification avec chaque vecteur que cette rotation respecte + ou - 45°
-			Vecteur sMax2 = lesVecteurs[i];
-			Vecteur sref2 = referentiel.lesVecteurs[i];
-			double differenceAngle2 = Math.Atan2 (sMax2.getY (), sMax2.getX ()) - Math.Atan2 (sref2.getY (), sref2.getX ());
+			Vecteur sCourant = lesVecteurs[i];
+			Vecteur srefCourant = referentiel.lesVecteurs[i];
+			double differenceAngle2 = Math.Atan2 (sCourant.getY (), sCourant.getX ()) - Math.Atan2 (srefCourant.getY (), srefCourant.getX ());
 			double angle2 = (MathUtil.RadianToDegree (differenceAngle2) + 360) % 360;
 
 			if (Math.Abs ((angle - angle2 + 540) % 360 - 180) > 45) {
@@ -286,8 +286,8 @@ public class Forme : System.IComparable {
 	/// </summary>
 	public bool isSymetrieDe (Forme modele) {
 		int iVrNull = 0;
-		for (var a = 0; a < lesVecteurs.Count; a++) {
-			if (lesVecteurs [a].add (modele.lesVecteurs [a]).taille <= precision) {
+		for (var i = 0; i < lesVecteurs.Count; i++) {
+			if (lesVecteurs [i].add (modele.lesVecteurs [i]).taille <= precision) {
 				iVrNull++;
 			}
 		}
