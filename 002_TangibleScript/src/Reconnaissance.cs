@@ -98,8 +98,8 @@ public class Reconnaissance
 
 	private void libererArbre(Noeud racine) {
 		while (racine.getFeuille ().Count != 0) {
-			foreach (Noeud feuilles in racine.getFeuille ()) {
-				feuilles.liberer ();
+			foreach (Noeud feuille in racine.getFeuille ()) {
+				feuille.liberer ();
 			}
 		}
 	}
@@ -139,9 +139,9 @@ public class Reconnaissance
 		sommetEnTest.AddRange (sommetCorrect);
 	}
 
-	private List<Sommet> conserverCompatible (List<Sommet> nuage2) {
+	private List<Sommet> conserverCompatible (List<Sommet> sommets) {
 		List<Sommet> ret = new List<Sommet> ();
-		foreach (Sommet s in nuage2) {
+		foreach (Sommet s in sommets) {
 			if (s.getNombreVecteur (gv) > 1) {
 				ret.Add (s);
 			}
@@ -168,8 +168,7 @@ public class Reconnaissance
 					//si la taille correspond au modele on conserve le verteur
 					if (modele.porteSegmentDeTaille (vectorTemp.taille)) {
 						
-						Vecteur vtemp = vectorTemp.getInstance ();
-						s1.addVecteur (gv, vtemp);
+						s1.addVecteur (gv, vectorTemp.getInstance ());
 						totalPoiteTrouve++;
 					}
 				}
