@@ -131,8 +131,8 @@ namespace TangibleScript.Evaluation
 
             // Stops at the first true operand; later operands are neither evaluated nor
             // type-checked.
-            foreach (var context1 in andTest) {
-                var evaluatedAndTest = Visit(context1);
+            foreach (var operand in andTest) {
+                var evaluatedAndTest = Visit(operand);
                 if (evaluatedAndTest.Is<bool>()) {
                     if (evaluatedAndTest.As<bool>())
                         return new Value(true);
