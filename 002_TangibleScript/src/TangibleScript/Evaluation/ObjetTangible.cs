@@ -10,8 +10,8 @@ namespace TangibleScript.Evaluation{
         /// </summary>
         public int angle;
 
-        public ObjetTangible(int num, int direction){
-            this.numero = num;
+        public ObjetTangible(int numero, int direction){
+            this.numero = numero;
             this.angle = direction;
         }
         
