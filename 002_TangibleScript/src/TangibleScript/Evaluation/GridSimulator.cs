@@ -31,10 +31,10 @@ namespace TangibleScript.Evaluation{
             this.grille = new int[grid.VerticalCellCount, grid.HorizontalCellCount];
             objetTangibles = new List<ObjetTangible>();
             foreach (KeyValuePair<int, TangibleObjectConfiguration> tangibleObject in grid.TangibleObjects){
-                int num = tangibleObject.Key;
+                int numero = tangibleObject.Key;
                 TangibleObjectConfiguration objectConfiguration = tangibleObject.Value;
-                grille[objectConfiguration.PositionY,objectConfiguration.PositionX] = num;
-                ObjetTangible objet = new ObjetTangible(num,objectConfiguration.Rotation);
+                grille[objectConfiguration.PositionY,objectConfiguration.PositionX] = numero;
+                ObjetTangible objet = new ObjetTangible(numero,objectConfiguration.Rotation);
                 objetTangibles.Add(objet);
             }
         }
@@ -152,8 +152,8 @@ namespace TangibleScript.Evaluation{
             }
         }
         public void Simulate(TangibleInstruction instruction){
-            int num = instruction.ObjectNumber;
-            ObjetTangible tangibleObject = getObjet(num);
+            int numero = instruction.ObjectNumber;
+            ObjetTangible tangibleObject = getObjet(numero);
             MovementGroup mvtgrp = instruction.MovementGroup;
             Movement action = mvtgrp.Movement;
             int count = mvtgrp.MovementCount;
@@ -164,7 +164,7 @@ namespace TangibleScript.Evaluation{
             // the grid.
             for(int i=0; i<count; i++){
                 int dir = tangibleObject.angle;
-                Vector2 positionCaseTangible = getPosition(num);
+                Vector2 positionCaseTangible = getPosition(numero);
                 // posY holds the column and posX the row, matching the [row, column] order of
                 // grille.
                 int posY = (int)positionCaseTangible.x;
@@ -178,10 +178,10 @@ namespace TangibleScript.Evaluation{
                 // piece stays put and any remaining steps are still tried.
                 if(y<this.hauteur && x<this.largeur && y>-1 && x>-1 && grille[y,x] == 0){
                     grille[posX,posY] = 0;
-                    grille[y,x] = num;
+                    grille[y,x] = numero;
                 }
                 else{
-                    UnityEngine.Debug.Log("Erreur obj num"+num+" y"+posX+", x"+posY+" arrive y"+y+" x"+x+" angle:"+dir);
+                    UnityEngine.Debug.Log("Erreur obj num"+numero+" y"+posX+", x"+posY+" arrive y"+y+" x"+x+" angle:"+dir);
                 }
             }
         }
