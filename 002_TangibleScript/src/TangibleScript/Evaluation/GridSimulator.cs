@@ -72,9 +72,9 @@ namespace TangibleScript.Evaluation{
             }
             return grille[y,x];
         }
-        public ObjetTangible getObjetAt(Vector2 vector){
-            int x = (int)vector.x;
-            int y  = (int)vector.y;
+        public ObjetTangible getObjetAt(Vector2 position){
+            int x = (int)position.x;
+            int y  = (int)position.y;
             if(grille[y,x] == 0){
                 return null;
             }
@@ -101,9 +101,9 @@ namespace TangibleScript.Evaluation{
         /// Angles turn counterclockwise with y growing at 90, so (2,3) at 135 gives (1,4). Any
         /// angle not in the list returns the same cell.
         /// </summary>
-        public Vector2 calculDevant(Vector2 vecteur, int dir){
-            float tx = vecteur.x;
-            float ty = vecteur.y;
+        public Vector2 calculDevant(Vector2 position, int dir){
+            float tx = position.x;
+            float ty = position.y;
             switch (dir){
                 case 0://droite
                     tx++;
