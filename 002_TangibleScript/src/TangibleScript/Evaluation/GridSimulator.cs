@@ -165,10 +165,9 @@ namespace TangibleScript.Evaluation{
             for(int i=0; i<count; i++){
                 int dir = tangibleObject.angle;
                 Vector2 positionCaseTangible = getPosition(numero);
-                // posY holds the column and posX the row, matching the [row, column] order of
-                // grille.
-                int posY = (int)positionCaseTangible.x;
-                int posX = (int)positionCaseTangible.y;
+                // grille is indexed [row, column], so posY comes first.
+                int posX = (int)positionCaseTangible.x;
+                int posY = (int)positionCaseTangible.y;
                 if(action == Movement.MoveBackward)
                     dir = (tangibleObject.angle+180)%360;
                 Vector2 caseArrivee = calculDevant(positionCaseTangible,dir);
@@ -177,11 +176,11 @@ namespace TangibleScript.Evaluation{
                 // A step that would leave the grid or enter another piece's cell is only logged. The
                 // piece stays put and any remaining steps are still tried.
                 if(y<this.hauteur && x<this.largeur && y>-1 && x>-1 && grille[y,x] == 0){
-                    grille[posX,posY] = 0;
+                    grille[posY,posX] = 0;
                     grille[y,x] = numero;
                 }
                 else{
-                    UnityEngine.Debug.Log("Erreur obj num"+numero+" y"+posX+", x"+posY+" arrive y"+y+" x"+x+" angle:"+dir);
+                    UnityEngine.Debug.Log("Erreur obj num"+numero+" y"+posY+", x"+posX+" arrive y"+y+" x"+x+" angle:"+dir);
                 }
             }
         }
