@@ -31,10 +31,10 @@ namespace TangibleScript.Evaluation{
             this.grille = new int[grid.VerticalCellCount, grid.HorizontalCellCount];
             objetTangibles = new List<ObjetTangible>();
             foreach (KeyValuePair<int, TangibleObjectConfiguration> tangibleObject in grid.TangibleObjects){
-                int num = tangibleObject.Key;
+                int numero = tangibleObject.Key;
                 TangibleObjectConfiguration objectConfiguration = tangibleObject.Value;
-                grille[objectConfiguration.PositionY,objectConfiguration.PositionX] = num;
-                ObjetTangible objet = new ObjetTangible(num,objectConfiguration.Rotation);
+                grille[objectConfiguration.PositionY,objectConfiguration.PositionX] = numero;
+                ObjetTangible objet = new ObjetTangible(numero,objectConfiguration.Rotation);
                 objetTangibles.Add(objet);
             }
         }
@@ -72,9 +72,9 @@ namespace TangibleScript.Evaluation{
             }
             return grille[y,x];
         }
-        public ObjetTangible getObjetAt(Vector2 vector){
-            int x = (int)vector.x;
-            int y  = (int)vector.y;
+        public ObjetTangible getObjetAt(Vector2 position){
+            int x = (int)position.x;
+            int y  = (int)position.y;
             if(grille[y,x] == 0){
                 return null;
             }
@@ -101,9 +101,9 @@ namespace TangibleScript.Evaluation{
         /// Angles turn counterclockwise with y growing at 90, so (2,3) at 135 gives (1,4). Any
         /// angle not in the list returns the same cell.
         /// </summary>
-        public Vector2 calculDevant(Vector2 vecteur, int dir){
-            float tx = vecteur.x;
-            float ty = vecteur.y;
+        public Vector2 calculDevant(Vector2 position, int dir){
+            float tx = position.x;
+            float ty = position.y;
             switch (dir){
                 case 0://droite
                     tx++;
@@ -152,8 +152,8 @@ namespace TangibleScript.Evaluation{
             }
         }
         public void Simulate(TangibleInstruction instruction){
-            int num = instruction.ObjectNumber;
-            ObjetTangible tangibleObject = getObjet(num);
+            int numero = instruction.ObjectNumber;
+            ObjetTangible tangibleObject = getObjet(numero);
             MovementGroup mvtgrp = instruction.MovementGroup;
             Movement action = mvtgrp.Movement;
             int count = mvtgrp.MovementCount;
@@ -164,11 +164,10 @@ namespace TangibleScript.Evaluation{
             // the grid.
             for(int i=0; i<count; i++){
                 int dir = tangibleObject.angle;
-                Vector2 positionCaseTangible = getPosition(num);
-                // posY holds the column and posX the row, matching the [row, column] order of
-                // grille.
-                int posY = (int)positionCaseTangible.x;
-                int posX = (int)positionCaseTangible.y;
+                Vector2 positionCaseTangible = getPosition(numero);
+                // grille is indexed [row, column], so posY comes first.
+                int posX = (int)positionCaseTangible.x;
+                int posY = (int)positionCaseTangible.y;
                 if(action == Movement.MoveBackward)
                     dir = (tangibleObject.angle+180)%360;
                 Vector2 caseArrivee = calculDevant(positionCaseTangible,dir);
@@ -177,11 +176,11 @@ namespace TangibleScript.Evaluation{
                 // A step that would leave the grid or enter another piece's cell is only logged. The
                 // piece stays put and any remaining steps are still tried.
                 if(y<this.hauteur && x<this.largeur && y>-1 && x>-1 && grille[y,x] == 0){
-                    grille[posX,posY] = 0;
-                    grille[y,x] = num;
+                    grille[posY,posX] = 0;
+                    grille[y,x] = numero;
                 }
                 else{
-                    UnityEngine.Debug.Log("Erreur obj num"+num+" y"+posX+", x"+posY+" arrive y"+y+" x"+x+" angle:"+dir);
+                    UnityEngine.Debug.Log("Erreur obj num"+numero+" y"+posY+", x"+posX+" arrive y"+y+" x"+x+" angle:"+dir);
                 }
             }
         }
