@@ -16,7 +16,7 @@ public class SuiviTouche
     public Forme formeAssocie { get; set; }
     public int numeroSommet { get; set; }
 
-    /* permet au tracking de d√©terminer si une touch a √©t√© suivie
+    /* permet au tracking de déterminer si une touch a été suivie
 					 * lors de la phase de traitement des touch */
     public bool traite;
 
@@ -36,7 +36,7 @@ public class SuiviTouche
         if ((touche.phase == TouchPhase.Ended) || (touche.phase == TouchPhase.Canceled))
         {
             // The shape is returned so the caller can release it from every other slot as well.
-            detruite = this.formeAssocie;   // nettoyage et effacement des formes si les doigts sont lev√©s.
+            detruite = this.formeAssocie;   // nettoyage et effacement des formes si les doigts sont levés.
             this.detruite();
         }
         else if (this.numeroSommet == -3)

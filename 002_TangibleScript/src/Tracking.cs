@@ -15,7 +15,7 @@ public class Tracking
 
     public List<Forme> formeModeles;
     public List<Forme> formeTrouvees;
-    public List<Sommet> horsForme;    // permet de m√©moriser les points libres
+    public List<Sommet> horsForme;    // permet de mémoriser les points libres
 
     private SuiviTouche[] suivi = null;
     /// <summary>
@@ -45,9 +45,9 @@ public class Tracking
     private void chargerForme(string resolution)
     {
         string directory = Application.streamingAssetsPath + "/forme";
-        // formes d√©finies dans le fichier text
+        // formes définies dans le fichier text
         List<string> lesFichiers = Directory.GetFiles(directory, "forme_*.json").ToList();
-        // cr√©ation des formes
+        // création des formes
         foreach (string nomFichier in lesFichiers)
         {
             ajouterFormeModele(nomFichier, resolution);
@@ -108,7 +108,7 @@ public class Tracking
         {
             return;
         }
-        // met √† jour l'√©tat des touches
+        // met à jour l'état des touches
         for (int i = 0; i < suivi.Length; i++)
         {
             // Cleared first so that only slots reported this frame end up marked.
@@ -151,7 +151,7 @@ public class Tracking
         }
         return (i == Input.touchCount);
     }
-    // supprime la forme et la r√©initialise dans le suiviTouche
+    // supprime la forme et la réinitialise dans le suiviTouche
     private void supprimerForme(Forme forme)
     {
         for (int i = 0; i < suivi.Length; i++)
@@ -235,7 +235,7 @@ public class Tracking
             horsForme = copie;
         }
 
-        // cherche chaque forme mod√®le dans le nuage si il a assez de sommets
+        // cherche chaque forme modèle dans le nuage si il a assez de sommets
         for (var i = 0; i < formeModeles.Count; i++)
         {
             // Only models with no more vertices than there are loose points are tried.
@@ -268,7 +268,7 @@ public class Tracking
         }
     }
 
-    // v√©rifie si tous de la forme viennent de points non associ√©s.
+    // vérifie si tous de la forme viennent de points non associés.
     private bool isToucheHorsForme(Forme forme)
     {
         List<Sommet> sommets = forme.lesSommets;

@@ -2,7 +2,7 @@ using System;
 
 public class Vecteur
 {
-    // les sommets forme un segment orient√© 
+    // les sommets forme un segment orienté 
     public Sommet debut { get; set; }
     public Sommet fin { get; set; }
     public double taille { get; set; }
@@ -61,10 +61,10 @@ public class Vecteur
     }
 
     /**
-     * Donne un nombre de -1 √† 1;
-     * Si il est √©gal √† 1 alors les vecteurs sont dans le m√™me sens
-     * Si il est √©gal √† -1 alors ils sont oppos√©s
-     * Si il est √©gal √† 0, ils sont perpendiculaires
+     * Donne un nombre de -1 à 1;
+     * Si il est égal à 1 alors les vecteurs sont dans le même sens
+     * Si il est égal à -1 alors ils sont opposés
+     * Si il est égal à 0, ils sont perpendiculaires
      * A -> B
      * A -> C
      */
