@@ -72,7 +72,7 @@ public class CalibrationScript : MonoBehaviour
                             : ContinueSpinnerColor;
         CenterImage.sprite = _circleRingSprite;
         CenterImage.fillAmount = 0f;
-        CenterImage.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 180f));;
+        CenterImage.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 180f));
       }
       else
       {
