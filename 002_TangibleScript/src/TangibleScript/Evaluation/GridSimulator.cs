@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using DateTime = System.DateTime;
 
 using TangibleScript.Movements;
 using TangibleScript.Instructions;
