@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The jobs of the grid scene (shared/JOBS.md 3 to 11), with the checks of issues 8 and 9: each
+    /// The jobs of the grid scene: each
     /// starts at the menu, chooses there as a player does, plays through the host's typed input and
     /// reads back what `show` prints, trace.xml (StreamingAssets copy) or PlayerPrefs.txt (persistent copy).
     /// </summary>
@@ -20,7 +20,7 @@ namespace Tests
         private const int Progressif = 0, Libre = 1;
         private const int ErreursPermises = 0, PasAPas = 1, Correction = 2, ModeLibre = 3;
 
-        // 3. Level loading.
+        // Level loading.
         [Fact]
         public void LevelOneLoadsItsScriptGridAndPiece()
         {
@@ -35,7 +35,7 @@ namespace Tests
             Assert.Matches("<type>Debut niveau 0</type>.*<comment>.*1\\(4\\)</comment>", Trace(h));
         }
 
-        // 4. Keyboard and mouse: right moves turn their line green; the last one stores the score and loads the next level.
+        // Keyboard and mouse: right moves turn their line green; the last one stores the score and loads the next level.
         [Fact]
         public void KeyboardRightMovesTurnLinesGreenAndFinishingStoresScoreAndLoadsNextLevel()
         {
@@ -56,7 +56,7 @@ namespace Tests
             Assert.Contains("niveauCourant\t1", prefs);
         }
 
-        // 4. Keyboard and mouse: a wrong move counts an error, turns the line red and is undone.
+        // Keyboard and mouse: a wrong move counts an error, turns the line red and is undone.
         [Fact]
         public void KeyboardWrongMoveCountsErrorTurnsLineRedAndIsUndone()
         {
@@ -71,7 +71,7 @@ namespace Tests
             Assert.Contains("<type>Erreur</type>", Trace(h));
         }
 
-        // 5. Touch play: tap the piece, tap ahead of it (it steps), twist two fingers (it turns).
+        // Touch play: tap the piece, tap ahead of it (it steps), twist two fingers (it turns).
         [Fact]
         public void TouchTapStepsThePieceAndTwoFingerTwistTurnsIt()
         {
@@ -89,7 +89,7 @@ namespace Tests
             Assert.Matches("piece 1 cell \\(1, 1\\) heading (45|315) ", screen);
         }
 
-        // 6. Calibrated table: a four-foot square set on the cell ahead of a piece moves it.
+        // Calibrated table: a four-foot square set on the cell ahead of a piece moves it.
         [Fact]
         public void CalibratedTableSquareOnCellAheadMovesThePiece()
         {
@@ -101,7 +101,7 @@ namespace Tests
             Assert.StartsWith("code 1 succeed", Line(screen, "code 1 "));
         }
 
-        // 7. Tangible pieces: the level loads, the licence refuses the detector, no piece is detected.
+        // Tangible pieces: the level loads, the licence refuses the detector, no piece is detected.
         [Fact]
         public void TangiblePiecesLoadTheLevelButDetectNoPiece()
         {
@@ -113,7 +113,7 @@ namespace Tests
             Assert.StartsWith("code 1 default", Line(screen, "code 1 "));
         }
 
-        // 8 and issue 8: the game mode chosen in the menu is played; Correction performs the first instruction itself.
+        // The game mode chosen in the menu is played; Correction performs the first instruction itself.
         [Fact]
         public void CorrectionChosenInMenuPlaysTheFirstInstructionItself()
         {
@@ -124,7 +124,7 @@ namespace Tests
             Assert.Contains("Jeu en mode Automatic", Trace(h));
         }
 
-        // 8: Pas à pas rewinds every move since the restart; Libre checks no move.
+        // Pas à pas rewinds every move since the restart; Libre checks no move.
         [Fact]
         public void StepByStepRewindsEveryMoveAndFreeModeChecksNone()
         {
@@ -142,7 +142,7 @@ namespace Tests
             Assert.DoesNotContain("LevelErrorsText", screen);
         }
 
-        // 9. Level selector: the help opens on level 1's first visit and both ready buttons close it;
+        // Level selector: the help opens on level 1's first visit and both ready buttons close it;
         // free navigation reaches any level.
         [Fact]
         public void LevelSelectorHelpClosesWithBothReadyButtonsAndFreeNavigationReachesAnyLevel()
@@ -159,7 +159,7 @@ namespace Tests
             Assert.Contains("piece 3 cell (4, 0) heading 90", screen);
         }
 
-        // 9. A help seen on a level done stays reachable by its help button after a restart.
+        // A help seen on a level done stays reachable by its help button after a restart.
         [Fact]
         public void HelpButtonOfADoneLevelStaysReachableAfterARestart()
         {
@@ -173,7 +173,7 @@ namespace Tests
             Assert.DoesNotContain("button Help3 ", screen);
         }
 
-        // 10. Home and settings buttons.
+        // Home and settings buttons.
         [Fact]
         public void HomeWindowOpensAndClosesAndSettingsEndsSessionAndGoesToMenu()
         {
@@ -186,7 +186,7 @@ namespace Tests
             Assert.Contains("<type>Fin Session S42</type>", Trace(h));
         }
 
-        // 11. Trace: the events are appended to trace.xml, after what it held.
+        // Trace: the events are appended to trace.xml, after what it held.
         [Fact]
         public void TraceAppendsTheGameEvents()
         {
@@ -197,7 +197,7 @@ namespace Tests
             Assert.Equal(new[] { "Debut Session ", "Debut niveau 0", "Instruction reussie", "Erreur" }, types);
         }
 
-        // Issue 9.1: every level done, a replay with more errors reports no improvement.
+        // Every level done, a replay with more errors reports no improvement.
         [Fact]
         public void ReplayWithMoreErrorsReportsNoImprovement()
         {
@@ -218,11 +218,11 @@ namespace Tests
             // The improvement path (scoreAmeliore) was not taken: its one-time victory window is still unused.
             Assert.True(selector.showVictoryPopup);
             Assert.Contains("<type>Fin niveau 0</type>", Trace(h));
-            // Issue 17.12: the stored best count stays.
+            // The stored best count stays.
             Assert.Contains("nbErreurParNiveau0\t0", File.ReadAllText(Path.Combine(h.PersistentData, "PlayerPrefs.txt")));
         }
 
-        // Issue 17.17: the last level passed while the first is not done leads to the first.
+        // The last level passed while the first is not done leads to the first.
         [Fact]
         public void LastLevelPassedLeadsBackToTheFirst()
         {
@@ -231,7 +231,7 @@ namespace Tests
             Assert.Matches("<type>Fin niveau 19</type>.*\r\n<event><type>Debut niveau 0</type>", Trace(h));
         }
 
-        // Issue 9.2: two seconds after a move, the occupied cell shows the faded colour.
+        // Two seconds after a move, the occupied cell shows the faded colour.
         [Fact]
         public void CellTwoSecondsAfterAMoveShowsTheFadedColour()
         {

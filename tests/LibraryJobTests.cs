@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs 17 to 19: the public classes the screens rest on, used as their callers use them (shape
+    /// The public classes the screens rest on, used as their callers use them (shape
     /// recognition, CalibrationManager, utilities).
     /// </summary>
     public class LibraryJobTests

@@ -286,7 +286,7 @@ namespace Tests
             Assert.Contains("text Centre (960, 540): \"ici\"", screen);
         }
 
-        /// <summary>Issue 9: the sample shape the TestJson button writes is read back by TestLecture.</summary>
+        /// <summary>The sample shape the TestJson button writes is read back by TestLecture.</summary>
         [Fact]
         public void Capture_TheShapeWrittenByTheTestButtonIsReadBack()
         {
