@@ -251,12 +251,12 @@ public class TangibleObjectScript : MonoBehaviour
             _objectRotation = square.GetClosestRotation(_objectRotation);
             _objectRotation = (_objectRotation + 360) % 360;
         }
-        float numeroRotationArray = Mathf.Repeat(45 * Mathf.RoundToInt(_objectRotation / 45.0f), 360.0f);
+        float rotationArrondie = Mathf.Repeat(45 * Mathf.RoundToInt(_objectRotation / 45.0f), 360.0f);
 
         // A difference of at least 45 degrees either way turns the piece. Otherwise, the collider
         // that was hit chooses a move, but only when that side has not been cleared because it is
         // off the grid.
-        float rotation = Mathf.RoundToInt(MathUtil.SignedDeltaAngle(ArrowRotation, numeroRotationArray));
+        float rotation = Mathf.RoundToInt(MathUtil.SignedDeltaAngle(ArrowRotation, rotationArrondie));
 
         if (rotation >= 45.0f)
         {
@@ -300,9 +300,9 @@ public class TangibleObjectScript : MonoBehaviour
 
         if (mvt == null) {
             // calcul de la rotation
-            float numeroRotationArray = Mathf.Repeat(45 * Mathf.RoundToInt(_objectRotation / 45.0f), 360.0f);
+            float rotationArrondie = Mathf.Repeat(45 * Mathf.RoundToInt(_objectRotation / 45.0f), 360.0f);
 
-            float rotation = Mathf.RoundToInt(MathUtil.SignedDeltaAngle(ArrowRotation, numeroRotationArray));
+            float rotation = Mathf.RoundToInt(MathUtil.SignedDeltaAngle(ArrowRotation, rotationArrondie));
 
             if(!Simul)
             {
